@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="jx_plyy.aspx.cs" Inherits="opt_jx_plyy" Culture="auto" UICulture="auto" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="jx_plyy.aspx.cs" MasterPageFile="~/MasterPage.master" Inherits="opt_jx_plyy" Culture="auto" UICulture="auto" %>
 
 <asp:Content ContentPlaceHolderID="MainContent" runat="Server">
     <asp:Label ID="e_msg" runat="server" CssClass="msgstr"></asp:Label>
@@ -11,6 +11,14 @@
             </li>
             <li><asp:Label runat="server" AssociatedControlID="e_yycols">预约时段</asp:Label>
                 <asp:CheckBoxList ID="e_yycols" runat="server" RepeatDirection="Horizontal">
+                    <asp:ListItem Value="1">第一节</asp:ListItem>
+                    <asp:ListItem Value="2">第二节</asp:ListItem>
+                    <asp:ListItem Value="3">第三节</asp:ListItem>
+                    <asp:ListItem Value="4">第四节</asp:ListItem>
+                    <asp:ListItem Value="5">第五节</asp:ListItem>
+                    <asp:ListItem Value="6">第六节</asp:ListItem>
+                    <asp:ListItem Value="7">第七节</asp:ListItem>
+                    <asp:ListItem Value="8">第八节</asp:ListItem>
                 </asp:CheckBoxList>
                 <asp:Label ID="e_yycode" runat="server"></asp:Label>
             </li>

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="jx_yxsz.aspx.cs" Inherits="opt_yxsz" Culture="auto" UICulture="auto" EnableEventValidation="false" MaintainScrollPositionOnPostback="true" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="jx_yxsz.aspx.cs" Inherits="opt_yxsz" MasterPageFile="~/MasterPage.master" Culture="auto" UICulture="auto" EnableEventValidation="false" MaintainScrollPositionOnPostback="true" %>
 
 <asp:Content ContentPlaceHolderID="MainContent" runat="Server">
     <asp:Panel ID="right_list" runat="server">

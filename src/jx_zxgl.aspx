@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="../gl/jx_zxgl.aspx.cs" Inherits="opt_jx_zxgl" Culture="auto" EnableEventValidation="false" MaintainScrollPositionOnPostback="true" meta:resourcekey="PageResource1" UICulture="auto" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="jx_zxgl.aspx.cs" MasterPageFile="~/MasterPage.master" Inherits="opt_jx_zxgl" Culture="auto" EnableEventValidation="false" MaintainScrollPositionOnPostback="true" meta:resourcekey="PageResource1" UICulture="auto" %>
 
 <asp:Content ContentPlaceHolderID="MainContent" runat="Server">
     管理机构

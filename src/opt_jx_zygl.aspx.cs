@@ -45,7 +45,7 @@ public partial class opt_jx_zygl : System.Web.UI.Page
     protected void gv1_DataBound(object sender, EventArgs e)
     {
         if (false == check) return;
-        recordcount.Text = ds1.Select(DataSourceSelectArguments.Empty).Count.ToString();
+        recordcount.Text = ((DataView)ds1.Select(DataSourceSelectArguments.Empty)).Count.ToString();
     }
 
     protected void databind(object sender, EventArgs e)

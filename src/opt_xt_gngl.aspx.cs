@@ -184,7 +184,7 @@ public partial class opt_xt_gngl : System.Web.UI.Page
     protected void gv1_DataBound(object sender, EventArgs e)
     {
         if (false == check) return;
-        recordcount.Text = ds1.Select(DataSourceSelectArguments.Empty).Count.ToString();
+        recordcount.Text = ((DataView)ds1.Select(DataSourceSelectArguments.Empty)).Count.ToString();
         foreach (GridViewRow row in gv1.Rows) {
             string link = row.Cells[7].Text.ToLower();
             if (link.Contains(".aspx"))

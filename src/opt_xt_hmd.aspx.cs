@@ -29,7 +29,7 @@ public partial class opt_xt_hmd : System.Web.UI.Page
     protected void gv1_DataBound(object sender, EventArgs e)
     {
         if (false == check) return;
-        recordcount.Text = ds1.Select(DataSourceSelectArguments.Empty).Count.ToString();
+        recordcount.Text = ((DataView)ds1.Select(DataSourceSelectArguments.Empty)).Count.ToString();
     }
 
     protected void gv1_SelectedIndexChanged(object sender, EventArgs e)

@@ -18,7 +18,7 @@ public partial class opt_xt_qxgl : System.Web.UI.Page
             cs.SetGridView(gv1, ds1, "编号", 3);
             gv1.AllowPaging = false;
         }
-        recordcount.Text = ds1.Select(DataSourceSelectArguments.Empty).Count.ToString();
+        recordcount.Text = ((DataView)ds1.Select(DataSourceSelectArguments.Empty)).Count.ToString();
     }
 
     protected void sel_all_CheckedChanged(object sender, EventArgs e)

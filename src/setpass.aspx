@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="getpass.aspx.cs" Inherits="SetPass" Culture="auto" UICulture="auto" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="setpass.aspx.cs" Inherits="SetPass" MasterPageFile="~/MasterPage.master" Culture="auto" UICulture="auto" %>
 
 <asp:Content ContentPlaceHolderID="MainContent" runat="Server">
     <div id="right_getback" runat="server">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="xx_jjxx.aspx.cs" Inherits="opt_xx_jjxx" meta:resourcekey="PageResource1" Culture="auto" UICulture="auto" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="xx_jjxx.aspx.cs" Inherits="opt_xx_jjxx" MasterPageFile="~/MasterPage.master" meta:resourcekey="PageResource1" Culture="auto" UICulture="auto" %>
 
 <asp:Content ContentPlaceHolderID="MainContent" runat="Server">
     <div id="right_edit" runat="server">

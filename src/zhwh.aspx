@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="zhwh.aspx.cs" Inherits="opt_zhwh" meta:resourcekey="PageResource1" MaintainScrollPositionOnPostback="true" Culture="auto" UICulture="auto" EnableEventValidation="false" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="zhwh.aspx.cs" Inherits="opt_zhwh" MasterPageFile="~/MasterPage.master" meta:resourcekey="PageResource1" MaintainScrollPositionOnPostback="true" Culture="auto" UICulture="auto" EnableEventValidation="false" %>
 
 <asp:Content ContentPlaceHolderID="MainContent" runat="Server">
     <p><asp:Label ID="msg_Edit" runat="server" meta:resourcekey="msg_EditResource1"></asp:Label></p>

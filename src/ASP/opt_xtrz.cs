@@ -132,7 +132,7 @@ namespace ASP {
                 msg_userinf.Text = "用户信息：" + ((Userinf)user).username + " " + ((Userinf)user).userkind + " " + user.xm + " " + user.yddh;
                 sc_lookup.Visible = true;
                 MySession.objsel = userId.ToString();
-                sc_lookup.PostBackUrl = "~/opt_xx_xxhz.aspx?fid=7&key=" + MySession.Key;
+                sc_lookup.PostBackUrl = "~/opt_xx_xxhz.aspx?fid=7&uid=" + userId + "&key=" + MySession.Key;
             }
         }
         

@@ -9,11 +9,11 @@ using System.Web.UI.WebControls;
 public class ControlSetting
 {
     /// <summary>
-    /// 以查询结果的 code、name 列填充下拉列表，首项为空（全部）
+    /// 以查询结果的 code、name 列填充下拉列表，首项为空（全部），保留原选中项
     /// </summary>
     public void SetDropList(DropDownList ddl, string sql)
     {
-        SetDropList(ddl, sql, "");
+        SetDropList(ddl, sql, ddl.SelectedValue);
     }
 
     public void SetDropList(DropDownList ddl, string sql, string selected)

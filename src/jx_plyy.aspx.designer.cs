@@ -1,0 +1,12 @@
+public partial class opt_jx_plyy {
+    protected global::System.Web.UI.WebControls.Label e_msg;
+    protected global::System.Web.UI.WebControls.DropDownList e_yydate;
+    protected global::System.Web.UI.WebControls.CheckBoxList e_yycols;
+    protected global::System.Web.UI.WebControls.FileUpload e_file;
+    protected global::System.Web.UI.HtmlControls.HtmlGenericControl gvhead;
+    protected global::System.Web.UI.WebControls.TextBox add_users;
+    protected global::System.Web.UI.WebControls.Button addusers;
+    protected global::System.Web.UI.HtmlControls.HtmlGenericControl add_list;
+    protected global::System.Web.UI.WebControls.GridView gv2;
+    protected global::System.Web.UI.WebControls.Label rc2;
+}
