@@ -1,0 +1,418 @@
+// T-SQL -> SQLite rewriting: a tokenizer, a statement splitter and a token-level rewriter.
+using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
+
+enum K { Id, QId, Str, Num, Par, Op, LP, RP, Comma, Semi, Dot }
+
+// Column/value classes used for context decisions.
+enum C { None, Text, Int, Num, Bit, Date, Other, Expr }
+
+sealed class Tok
+{
+	public K K; public string S;
+	public Tok(K k, string s) { K = k; S = s; }
+	public bool Is(string w) => K == K.Id && string.Equals(S, w, StringComparison.OrdinalIgnoreCase);
+	public bool IsOp(string o) => K == K.Op && S == o;
+	public bool IsName => K == K.QId || (K == K.Id && !TSql.Keywords.Contains(S));
+}
+
+sealed class SqlErr : Exception
+{
+	public int Number;
+	public SqlErr(int n, string m) : base(m) { Number = n; }
+}
+
+static class TSql
+{
+	public static readonly HashSet<string> Keywords = new(StringComparer.OrdinalIgnoreCase) {
+		"select","from","where","and","or","not","in","is","null","like","between","as","on","join","left","right","inner",
+		"outer","cross","full","group","order","by","having","union","all","distinct","top","set","values","into","insert",
+		"update","delete","case","when","then","else","end","exists","with","asc","desc","create","table","drop","default",
+		"primary","key","identity","constraint","unique","check","foreign","references","index","except","intersect","escape","collate" };
+
+	public static List<Tok> Lex(string s)
+	{
+		var r = new List<Tok>(); int i = 0, n = s.Length;
+		while (i < n)
+		{
+			char c = s[i];
+			if (char.IsWhiteSpace(c)) { i++; continue; }
+			if (c == '-' && i + 1 < n && s[i + 1] == '-') { while (i < n && s[i] != '\n') i++; continue; }
+			if (c == '/' && i + 1 < n && s[i + 1] == '*') { int e = s.IndexOf("*/", i + 2, StringComparison.Ordinal); i = e < 0 ? n : e + 2; continue; }
+			if ((c == 'N' || c == 'n') && i + 1 < n && s[i + 1] == '\'') { i++; c = '\''; }
+			if (c == '\'' || c == '[' || c == '"')
+			{
+				char q = c == '[' ? ']' : c; var sb = new StringBuilder(); i++;
+				while (i < n)
+				{
+					if (s[i] == q) { if (i + 1 < n && s[i + 1] == q) { sb.Append(q); i += 2; continue; } i++; break; }
+					sb.Append(s[i++]);
+				}
+				r.Add(new Tok(c == '\'' ? K.Str : K.QId, sb.ToString())); continue;
+			}
+			if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(s[i + 1])))
+			{
+				int st = i;
+				if (c == '0' && i + 1 < n && (s[i + 1] | 32) == 'x') { i += 2; while (i < n && Uri.IsHexDigit(s[i])) i++; }
+				else
+				{
+					while (i < n && (char.IsDigit(s[i]) || s[i] == '.')) i++;
+					if (i + 1 < n && (s[i] | 32) == 'e' && (char.IsDigit(s[i + 1]) || (i + 2 < n && "+-".IndexOf(s[i + 1]) >= 0 && char.IsDigit(s[i + 2]))))
+					{ i += 2; while (i < n && char.IsDigit(s[i])) i++; }
+				}
+				r.Add(new Tok(K.Num, s.Substring(st, i - st))); continue;
+			}
+			if (c == '@' || c == '#' || c == '_' || char.IsLetter(c))
+			{
+				int st = i++;
+				while (i < n && (char.IsLetterOrDigit(s[i]) || "_@#$".IndexOf(s[i]) >= 0)) i++;
+				r.Add(new Tok(c == '@' ? K.Par : K.Id, s.Substring(st, i - st))); continue;
+			}
+			string two = i + 1 < n ? s.Substring(i, 2) : "";
+			if (two is "<>" or "!=" or "<=" or ">=" or "!<" or "!>" or "||") { r.Add(new Tok(K.Op, two == "!<" ? ">=" : two == "!>" ? "<=" : two)); i += 2; continue; }
+			r.Add(c switch { '(' => new Tok(K.LP, "("), ')' => new Tok(K.RP, ")"), ',' => new Tok(K.Comma, ","), ';' => new Tok(K.Semi, ";"), '.' => new Tok(K.Dot, "."), _ => new Tok(K.Op, c.ToString()) });
+			i++;
+		}
+		return r;
+	}
+
+	static readonly HashSet<string> Starters = new(StringComparer.OrdinalIgnoreCase) {
+		"select","insert","update","delete","create","drop","alter","set","begin","commit","rollback","truncate","declare","print","use","if","exec","with" };
+
+	// Splits a batch into statements: at ';' and before a keyword that starts a new statement.
+	public static List<List<Tok>> Split(List<Tok> t)
+	{
+		var res = new List<List<Tok>>(); var cur = new List<Tok>(); int depth = 0;
+		foreach (var k in t)
+		{
+			if (k.K == K.LP) depth++; else if (k.K == K.RP) depth--;
+			if (depth == 0 && k.K == K.Semi) { if (cur.Count > 0) res.Add(cur); cur = new List<Tok>(); continue; }
+			if (depth == 0 && cur.Count > 0 && k.K == K.Id && Starters.Contains(k.S) && !Continues(cur, k)) { res.Add(cur); cur = new List<Tok>(); }
+			cur.Add(k);
+		}
+		if (cur.Count > 0) res.Add(cur);
+		return res;
+	}
+
+	static bool Continues(List<Tok> cur, Tok k)
+	{
+		var prev = cur[^1]; var first = cur[0];
+		if (prev.Is("union") || prev.Is("all") || prev.Is("except") || prev.Is("intersect") || prev.Is("on") || prev.K == K.LP) return true;
+		if (k.Is("with")) return true; // table hints / "with ties"
+		if (k.Is("select") && first.Is("insert") && !cur.Exists(x => x.Is("values"))) return true;
+		if (k.Is("select") && (first.Is("if") || first.Is("with") || first.Is("create") || first.Is("alter"))) return true;
+		if (k.Is("set") && first.Is("update")) return true;
+		return first.Is("if");
+	}
+
+	public static string Q(string s) => "'" + s.Replace("'", "''") + "'";
+	public static string QI(string s) => "\"" + s.Replace("\"", "\"\"") + "\"";
+
+	public static C TypeClass(string type)
+	{
+		if (type == null) return C.None;
+		var b = type.ToLowerInvariant(); int p = b.IndexOf('('); if (p >= 0) b = b.Substring(0, p); b = b.Trim();
+		return b switch
+		{
+			"int" or "integer" or "bigint" or "smallint" or "tinyint" => C.Int,
+			"bit" => C.Bit,
+			"float" or "real" or "money" or "smallmoney" or "decimal" or "numeric" => C.Num,
+			"datetime" or "smalldatetime" or "date" or "datetime2" or "datetimeoffset" => C.Date,
+			"char" or "varchar" or "nchar" or "nvarchar" or "text" or "ntext" or "uniqueidentifier" or "xml" or "sysname" => C.Text,
+			_ => C.Other
+		};
+	}
+
+	public static bool IsNumeric(string s) => Regex.IsMatch(s, @"^-?(0|[1-9]\d*)(\.\d+)?$");
+}
+
+// One statement's rewrite. Holds the catalog, the parameters and the table aliases it mentions.
+sealed class Rewriter
+{
+	readonly List<Tok> t; readonly Catalog cat; readonly Dictionary<string, Param> ps;
+	readonly Dictionary<string, string> alias = new(StringComparer.OrdinalIgnoreCase);
+	readonly List<string> tables = new();
+	public readonly Dictionary<string, Param> Bind = new();
+
+	public Rewriter(List<Tok> toks, Catalog c, Dictionary<string, Param> pars)
+	{
+		t = toks; cat = c; ps = pars;
+		for (int i = 0; i < t.Count; i++)
+		{
+			if (!(t[i].K is K.Id or K.QId) || (i + 1 < t.Count && t[i + 1].K == K.Dot) || !cat.Tables.ContainsKey(t[i].S)) continue;
+			tables.Add(t[i].S);
+			int j = i + 1; if (j < t.Count && t[j].K == K.LP) continue; if (j < t.Count && t[j].Is("as")) j++;
+			if (j < t.Count && t[j].IsName && !cat.Tables.ContainsKey(t[j].S)) alias[t[j].S] = t[i].S;
+		}
+	}
+
+	public string Run(int a = 0, int b = -1) => Rw(a, b < 0 ? t.Count : b, C.None).Trim();
+
+	int Match(int lp)
+	{
+		int d = 0;
+		for (int i = lp; i < t.Count; i++) { if (t[i].K == K.LP) d++; else if (t[i].K == K.RP && --d == 0) return i; }
+		throw new SqlErr(102, "Incorrect syntax near '('.");
+	}
+
+	List<(int, int)> Args(int lp, int rp)
+	{
+		var r = new List<(int, int)>(); int d = 0, st = lp + 1;
+		for (int i = lp + 1; i < rp; i++)
+		{
+			if (t[i].K == K.LP) d++; else if (t[i].K == K.RP) d--;
+			else if (d == 0 && t[i].K == K.Comma) { r.Add((st, i)); st = i + 1; }
+		}
+		if (rp > lp + 1) r.Add((st, rp));
+		return r;
+	}
+
+	public ColDef Col(string qual, string name)
+	{
+		if (qual != null) return cat.Find(alias.TryGetValue(qual, out var tb) ? tb : qual, name);
+		foreach (var tb in tables) { var d = cat.Find(tb, name); if (d != null) return d; }
+		return cat.FindAny(name);
+	}
+
+	// Class of the column reference ending (or starting) at j, Expr for another operand, None for none.
+	C ColAt(int j, bool ending)
+	{
+		if (j < 0 || j >= t.Count) return C.None;
+		var k = t[j];
+		if (!k.IsName || (!ending && j + 1 < t.Count && t[j + 1].K == K.LP)) return k.K is K.RP or K.LP or K.Num or K.Str or K.Par or K.Id ? C.Expr : C.None;
+		var d = ending ? Col(j >= 2 && t[j - 1].K == K.Dot ? t[j - 2].S : null, k.S)
+			: j + 2 < t.Count && t[j + 1].K == K.Dot ? Col(k.S, t[j + 2].S) : Col(null, k.S);
+		return d == null ? C.Other : TSql.TypeClass(d.Type);
+	}
+
+	static bool Cmp(Tok k) => k.K == K.Op && k.S is "=" or "<>" or "!=" or "<" or ">" or "<=" or ">=";
+
+	// The class of the thing a literal/parameter at i is compared with, assigned to or tested against.
+	C Context(int i, int a, int b)
+	{
+		if (i - 1 >= a && Cmp(t[i - 1])) return ColAt(i - 2, true);
+		if (i + 1 < b && Cmp(t[i + 1])) return ColAt(i + 2, false);
+		if (i - 1 >= a && t[i - 1].Is("between")) return ColAt(i - 2 >= 0 && t[i - 2].Is("not") ? i - 3 : i - 2, true);
+		if (i - 3 >= a && t[i - 1].Is("and") && t[i - 3].Is("between")) return ColAt(i - 4 >= 0 && t[i - 4].Is("not") ? i - 5 : i - 4, true);
+		return C.None;
+	}
+
+	string Lit(string v, C c)
+	{
+		string lv = v.Trim().ToLowerInvariant(), q = TSql.Q(v);
+		if (c == C.Bit) return lv == "true" ? "1" : lv == "false" ? "0" : TSql.IsNumeric(lv) ? lv : "tsql_bit(" + q + ")";
+		if (c == C.Date) return D.TryParse(v, out var dt) ? TSql.Q(D.Canon(dt)) : "tsql_dt(" + q + ")";
+		return c is C.Int or C.Num or C.Expr && TSql.IsNumeric(lv) ? lv : q;
+	}
+
+	string Par(Tok k, C c)
+	{
+		switch (k.S.ToLowerInvariant())
+		{
+			case "@@identity": return "last_insert_rowid()";
+			case "@@rowcount": return "changes()";
+			case "@@error": case "@@trancount": return "0";
+		}
+		if (!ps.TryGetValue(k.S, out var p)) throw new SqlErr(137, $"Must declare the scalar variable \"{k.S}\".");
+		var bn = "@P" + p.Index; Bind[bn] = p;
+		if (p.C != C.Text) return bn;
+		return c switch { C.Bit => "tsql_bit(" + bn + ")", C.Date => "tsql_dt(" + bn + ")", C.Expr => "tsql_num(" + bn + ")", _ => bn };
+	}
+
+	C Simple(C c) => c is C.Int or C.Num or C.Bit ? C.Num : c;
+
+	// Whether the operand of '+' ending (left) or starting at j is text or a number.
+	C Operand(int j, bool left)
+	{
+		if (j >= t.Count) return C.None;
+		var k = t[j];
+		if (k.K == K.Str) return C.Text;
+		if (k.K == K.Num || k.IsOp("-")) return C.Num;
+		if (k.K == K.Par) return ps.TryGetValue(k.S, out var p) ? Simple(p.C) : C.Num;
+		if (!left && k.K == K.Id && j + 1 < t.Count && t[j + 1].K == K.LP) return Simple(FuncClass(k.S, j + 1));
+		if (k.IsName) return Simple(ColAt(j, left));
+		if (left && k.K == K.RP)
+		{
+			int d = 0, m = j;
+			for (; m >= 0; m--) { if (t[m].K == K.RP) d++; else if (t[m].K == K.LP && --d == 0) break; }
+			if (m > 0 && t[m - 1].K == K.Id) return Simple(FuncClass(t[m - 1].S, m));
+		}
+		return C.None;
+	}
+
+	C FuncClass(string f, int lp) => TSql.TypeClass(FuncType(f.ToLowerInvariant(), lp, Match(lp)));
+
+	// The SQL Server type a function call yields, when it is known from the call alone.
+	public string FuncType(string f, int lp, int rp)
+	{
+		var a = Args(lp, rp);
+		switch (f)
+		{
+			case "count": case "len": case "charindex": case "datediff": case "year": case "month": case "day": case "datalength": return "int";
+			case "getdate": case "getutcdate": case "sysdatetime": case "dateadd": return "datetime";
+			case "scope_identity": case "ident_current": return "decimal(38,0)";
+			case "ltrim": case "rtrim": case "upper": case "lower": case "substring": case "left": case "right": case "replace": return "nvarchar";
+			case "convert": return a.Count > 0 ? Text(a[0].Item1, a[0].Item2) : null;
+			case "cast":
+				for (int i = rp - 1; i > lp; i--) if (t[i].Is("as")) return Text(i + 1, rp);
+				return null;
+			case "max": case "min": case "sum": case "avg": case "isnull": case "coalesce":
+				if (a.Count == 0) return null;
+				var (s, e) = a[0];
+				if (e - s == 1 && t[s].IsName) return Col(null, t[s].S)?.Type;
+				if (e - s == 3 && t[s + 1].K == K.Dot && t[s + 2].IsName) return Col(t[s].S, t[s + 2].S)?.Type;
+				if (t[s].K == K.Id && s + 1 < e && t[s + 1].K == K.LP && Match(s + 1) == e - 1) return FuncType(t[s].S.ToLowerInvariant(), s + 1, e - 1);
+				return null;
+		}
+		return null;
+	}
+
+	string Text(int a, int b) => string.Concat(t.GetRange(a, b - a).Select(x => x.S));
+
+	public string Rw(int a, int b, C ctx)
+	{
+		var sb = new StringBuilder(); string limit = null;
+		void Add(string s) { if (sb.Length > 0 && sb[^1] != '.' && s != ".") sb.Append(' '); sb.Append(s); }
+		for (int i = a; i < b; i++)
+		{
+			var k = t[i];
+			switch (k.K)
+			{
+				case K.Id:
+					var lw = k.S.ToLowerInvariant();
+					if (lw == "dbo" && i + 1 < b && t[i + 1].K == K.Dot) { i++; continue; }
+					if (lw == "select")
+					{
+						Add("select"); int j = i + 1;
+						if (j < b && (t[j].Is("distinct") || t[j].Is("all"))) Add(t[j++].S);
+						if (j < b && t[j].Is("top"))
+						{
+							j++;
+							if (j < b && t[j].K == K.LP) { int e = Match(j); limit = Rw(j + 1, e, C.None); j = e + 1; }
+							else if (j < b) { limit = t[j].K == K.Par ? Par(t[j], C.None) : t[j].S; j++; }
+							if (j < b && t[j].Is("percent")) j++;
+							if (j + 1 < b && t[j].Is("with") && t[j + 1].Is("ties")) j += 2;
+						}
+						i = j - 1; continue;
+					}
+					if (lw == "with" && i + 2 < b && t[i + 1].K == K.LP && t[i + 2].K == K.Id &&
+						t[i + 2].S.ToLowerInvariant() is "nolock" or "rowlock" or "updlock" or "holdlock" or "readpast" or "tablock" or "xlock" or "readuncommitted" or "index")
+					{ i = Match(i + 1); continue; }
+					if (lw is "clustered" or "nonclustered") continue;
+					if (lw == "current_timestamp") { Add("datetime('now','localtime')"); continue; }
+					if (i + 1 < b && t[i + 1].K == K.LP)
+					{
+						int e = Match(i + 1); var f = Func(lw, i + 1, e);
+						if (f != null) { Add(f); i = e; continue; }
+					}
+					Add(k.S); continue;
+				case K.QId: Add(TSql.QI(k.S)); continue;
+				case K.Str: { var c = Context(i, a, b); Add(Lit(k.S, c == C.None ? ctx : c)); continue; }
+				case K.Par: { var c = Context(i, a, b); Add(Par(k, c == C.None ? ctx : c)); continue; }
+				case K.LP:
+					{
+						int e = Match(i); C c = C.None;
+						if (i - 1 >= a && t[i - 1].Is("in")) c = ColAt(i - 2 >= 0 && t[i - 2].Is("not") ? i - 3 : i - 2, true);
+						if (c is C.Other or C.Expr or C.Text || (i + 1 < e && t[i + 1].Is("select"))) c = C.None;
+						Add("(" + Rw(i + 1, e, c).Trim() + ")"); i = e; continue;
+					}
+				case K.Op:
+					if (k.S == "+" && i > a && (t[i - 1].K is K.Str or K.Num or K.Par or K.QId or K.RP || t[i - 1].IsName))
+					{
+						C l = Operand(i - 1, true), r = Operand(i + 1, false);
+						bool txt = (l == C.Text || r == C.Text) && l != C.Num && r != C.Num;
+						Add(txt ? "||" : "+"); continue;
+					}
+					Add(k.S); continue;
+				default: Add(k.S); continue;
+			}
+		}
+		if (limit != null) Add("limit " + limit);
+		return sb.ToString();
+	}
+
+	string Func(string f, int lp, int rp)
+	{
+		var a = Args(lp, rp);
+		string A(int n) => n < a.Count ? Rw(a[n].Item1, a[n].Item2, C.None) : "NULL";
+		string Part() => a.Count > 0 ? TSql.Q(Text(a[0].Item1, a[0].Item2).ToLowerInvariant()) : "''";
+		switch (f)
+		{
+			case "getdate": case "sysdatetime": return "datetime('now','localtime')";
+			case "getutcdate": return "datetime('now')";
+			case "isnull": return $"ifnull({A(0)}, {A(1)})";
+			case "len": return $"length(rtrim({A(0)}))";
+			case "datalength": return $"length({A(0)})";
+			case "charindex":
+				if (a.Count < 3) return $"instr({A(1)}, {A(0)})";
+				return $"(case when instr(substr({A(1)},{A(2)}),{A(0)})>0 then instr(substr({A(1)},{A(2)}),{A(0)})+({A(2)})-1 else 0 end)";
+			case "substring": return $"substr({A(0)}, {A(1)}, {A(2)})";
+			case "left": return $"substr({A(0)}, 1, {A(1)})";
+			case "right": return $"tsql_right({A(0)}, {A(1)})";
+			case "year": return $"cast(strftime('%Y', tsql_dt({A(0)})) as integer)";
+			case "month": return $"cast(strftime('%m', tsql_dt({A(0)})) as integer)";
+			case "day": return $"cast(strftime('%d', tsql_dt({A(0)})) as integer)";
+			case "dateadd": return $"tsql_dateadd({Part()}, {A(1)}, {A(2)})";
+			case "datediff": return $"tsql_datediff({Part()}, {A(1)}, {A(2)})";
+			case "scope_identity": case "ident_current": return "last_insert_rowid()";
+			case "convert":
+				if (a.Count < 2) return null;
+				return Conv(Text(a[0].Item1, a[0].Item2), A(1), a.Count > 2 ? A(2) : null);
+			case "cast":
+				for (int i = rp - 1; i > lp; i--) if (t[i].Is("as")) return Conv(Text(i + 1, rp), Rw(lp + 1, i, C.None), null);
+				return null;
+		}
+		return null;
+	}
+
+	static string Conv(string type, string x, string style)
+	{
+		var m = Regex.Match(type, @"\(\s*(\d+)\s*\)");
+		switch (TSql.TypeClass(type))
+		{
+			case C.Text:
+				var s = style != null ? $"tsql_fmt({x}, {style})" : $"tsql_str({x})";
+				return m.Success ? $"substr({s}, 1, {m.Groups[1].Value})" : s;
+			case C.Int: return $"cast(tsql_num({x}) as integer)";
+			case C.Num: return $"cast(tsql_num({x}) as real)";
+			case C.Bit: return $"tsql_bit({x})";
+			case C.Date: return type.Trim().Equals("date", StringComparison.OrdinalIgnoreCase) ? $"(tsql_fmt({x}, 23) || ' 00:00:00')" : $"tsql_dt({x})";
+			default: return x;
+		}
+	}
+
+	// Select-list analysis of the outermost SELECT: for each item its alias (null if none),
+	// whether it is a plain column reference, and the type it is known to yield. Null when it has '*'.
+	public List<(string Name, bool IsCol, string Type)> Items()
+	{
+		int s = t.FindIndex(x => x.Is("select")); if (s < 0) return null;
+		int i = s + 1, d = 0;
+		if (i < t.Count && (t[i].Is("distinct") || t[i].Is("all"))) i++;
+		if (i < t.Count && t[i].Is("top")) { i++; if (i < t.Count && t[i].K == K.LP) i = Match(i) + 1; else i++; if (i < t.Count && t[i].Is("percent")) i++; }
+		var res = new List<(string, bool, string)>(); int st = i;
+		for (; ; i++)
+		{
+			bool end = i >= t.Count || (d == 0 && (t[i].K == K.Comma || t[i].Is("from") || t[i].Is("into") || t[i].Is("where") || t[i].Is("group")
+				|| t[i].Is("order") || t[i].Is("union") || t[i].Is("having") || t[i].Is("except") || t[i].Is("intersect")));
+			if (end)
+			{
+				int q = i; string name = null;
+				if (q - st >= 2 && t[q - 2].Is("as")) { name = t[q - 1].S; q -= 2; }
+				else if (q - st >= 2 && (t[q - 1].IsName || t[q - 1].K == K.Str) && t[q - 2].K != K.Dot && (t[q - 2].IsName || t[q - 2].K is K.RP or K.Str or K.Num or K.Par)) { name = t[q - 1].S; q -= 1; }
+				if (q <= st) return null;
+				if (t[q - 1].IsOp("*")) return null;
+				bool isCol = (q - st == 1 && t[st].IsName) || (q - st == 3 && t[st + 1].K == K.Dot && t[st + 2].IsName);
+				string type = null;
+				if (t[st].K == K.Id && st + 1 < q && t[st + 1].K == K.LP && Match(st + 1) == q - 1) type = FuncType(t[st].S.ToLowerInvariant(), st + 1, q - 1);
+				else if (q - st == 1 && t[st].K == K.Par && t[st].S.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) type = "decimal(38,0)";
+				else if (q - st == 1 && t[st].K == K.Num) type = t[st].S.Contains('.') ? "decimal(18,2)" : "int";
+				res.Add((name, isCol, type));
+				if (i >= t.Count || t[i].K != K.Comma) break;
+				st = i + 1; continue;
+			}
+			if (t[i].K == K.LP) d++; else if (t[i].K == K.RP) d--;
+		}
+		return res;
+	}
+}

@@ -1,0 +1,68 @@
+using System.Diagnostics;
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+namespace Site.Tests;
+
+/// <summary>Starts the site with start.sh on a fresh database, stops it after the tests.</summary>
+public sealed class SiteFixture : IDisposable
+{
+    public const string Staff = "admin", StaffPassword = "admin123", Student = "2026001", StudentPassword = "123456";
+    public string BaseUrl { get; }
+    public string Root { get; }
+    readonly string dataDir;
+    readonly Process process;
+
+    public SiteFixture()
+    {
+        Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
+        dataDir = Path.Combine(Path.GetTempPath(), "site-tests-" + Guid.NewGuid().ToString("N"));
+        BaseUrl = "http://127.0.0.1:18080/";
+        var psi = new ProcessStartInfo("bash", Path.Combine(Root, "start.sh")) { RedirectStandardOutput = true, RedirectStandardError = true };
+        psi.Environment["DATA_DIR"] = dataDir;
+        psi.Environment["SITE_PORT"] = "18080";
+        psi.Environment["FCGI_PORT"] = "19000";
+        process = Process.Start(psi)!;
+        process.ErrorDataReceived += (_, e) => { if (e.Data != null) Console.Error.WriteLine(e.Data); };
+        process.BeginErrorReadLine();
+        var line = process.StandardOutput.ReadLine();
+        Assert.True(line != null && line.StartsWith("Site:"), "start.sh did not start: " + line);
+        using var http = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+        for (var i = 0; ; i++)
+        {
+            try { if (http.GetAsync(BaseUrl + "default.aspx").Result.IsSuccessStatusCode) break; }
+            catch when (i < 60) { }
+            if (i >= 60) throw new Exception("the site did not answer");
+            Thread.Sleep(1000);
+        }
+    }
+
+    public Browser NewBrowser() => new(BaseUrl);
+
+    /// <summary>Logs a new browser in and returns it on the page login leads to.</summary>
+    public Browser LogIn(string user, string password, out Page page)
+    {
+        var b = NewBrowser();
+        page = b.Get("login.aspx").Post("logon", new() { ["log_username"] = user, ["log_password"] = password });
+        return b;
+    }
+
+    /// <summary>Runs a query on the stand-in's database file and returns the first column of the first row.</summary>
+    public object Db(string sql)
+    {
+        using var cn = new SqliteConnection("Data Source=" + Path.Combine(dataDir, "site.db"));
+        cn.Open();
+        using var cmd = cn.CreateCommand();
+        cmd.CommandText = sql;
+        return cmd.ExecuteScalar();
+    }
+
+    public void Dispose()
+    {
+        try { process.Kill(entireProcessTree: true); process.WaitForExit(10000); } catch { }
+        try { Directory.Delete(dataDir, true); } catch { }
+    }
+}
+
+[CollectionDefinition("site")]
+public class SiteCollection : ICollectionFixture<SiteFixture> { }
