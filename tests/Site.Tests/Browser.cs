@@ -70,6 +70,10 @@ public sealed class Page
         Regex.Matches(Regex.Match(Html, "<select[^>]*id=\"(?:\\w+_)?" + id + "\".*?</select>", RegexOptions.Singleline).Value, "<option[^>]*value=\"([^\"]*)\"")
             .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToList();
 
+    /// <summary>The value attribute of the input with this name, e.g. e_yycols$1 (what a ticked box posts).</summary>
+    public string ValueOf(string id) =>
+        Attrs(Regex.Match(Html, "<input[^>]*name=\"[^\"]*" + Regex.Escape(id) + "\"[^>]*>").Value).GetValueOrDefault("value", "on");
+
     static Dictionary<string, string> Attrs(string tag) =>
         Regex.Matches(tag, "([\\w:-]+)(?:=\"([^\"]*)\")?").Skip(1).GroupBy(m => m.Groups[1].Value.ToLowerInvariant())
             .ToDictionary(g => g.Key, g => WebUtility.HtmlDecode(g.First().Groups[2].Value));

@@ -17,11 +17,12 @@ public sealed class SiteFixture : IDisposable
     {
         Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
         dataDir = Path.Combine(Path.GetTempPath(), "site-tests-" + Guid.NewGuid().ToString("N"));
-        BaseUrl = "http://127.0.0.1:18080/";
+        var port = Environment.GetEnvironmentVariable("TEST_SITE_PORT") ?? "18080";
+        BaseUrl = "http://127.0.0.1:" + port + "/";
         var psi = new ProcessStartInfo("bash", Path.Combine(Root, "start.sh")) { RedirectStandardOutput = true, RedirectStandardError = true };
         psi.Environment["DATA_DIR"] = dataDir;
-        psi.Environment["SITE_PORT"] = "18080";
-        psi.Environment["FCGI_PORT"] = "19000";
+        psi.Environment["SITE_PORT"] = port;
+        psi.Environment["FCGI_PORT"] = Environment.GetEnvironmentVariable("TEST_FCGI_PORT") ?? "19000";
         process = Process.Start(psi)!;
         process.ErrorDataReceived += (_, e) => { if (e.Data != null) Console.Error.WriteLine(e.Data); };
         process.BeginErrorReadLine();
