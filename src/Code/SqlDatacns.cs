@@ -9,18 +9,23 @@ public class SqlDatacns
 {
     public string Constr = Config.Constr;
 
-    /// <summary>
-    /// 返回首行首列
-    /// </summary>
-    public object Scl(string sql, params SqlParameter[] ps)
+    private T Run<T>(string sql, SqlParameter[] ps, Func<SqlCommand, T> f)
     {
         using (SqlConnection cn = new SqlConnection(Constr))
         using (SqlCommand cmd = new SqlCommand(sql, cn))
         {
             cmd.Parameters.AddRange(ps);
             cn.Open();
-            return cmd.ExecuteScalar();
+            return f(cmd);
         }
+    }
+
+    /// <summary>
+    /// 返回首行首列
+    /// </summary>
+    public object Scl(string sql, params SqlParameter[] ps)
+    {
+        return Run(sql, ps, c => c.ExecuteScalar());
     }
 
     /// <summary>
@@ -28,13 +33,7 @@ public class SqlDatacns
     /// </summary>
     public int Exc(string sql, params SqlParameter[] ps)
     {
-        using (SqlConnection cn = new SqlConnection(Constr))
-        using (SqlCommand cmd = new SqlCommand(sql, cn))
-        {
-            cmd.Parameters.AddRange(ps);
-            cn.Open();
-            return cmd.ExecuteNonQuery();
-        }
+        return Run(sql, ps, c => c.ExecuteNonQuery());
     }
 
     /// <summary>
