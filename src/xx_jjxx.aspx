@@ -52,7 +52,7 @@
                     ControlToValidate="email" Display="Dynamic" 
                     meta:resourcekey="rv_ml1Resource1">*</asp:RequiredFieldValidator>
             <asp:RegularExpressionValidator ID="rv_ml2" runat="server" 
-                    ErrorMessage="*错误的邮箱格式" ControlToValidate="email" ValidationExpression="^(([\-]+)|(([\-_\.]+)){1})([0-9-a-zA-Z.]*)@((([0-9a-zA-Z]+(-[0-9a-zA-Z]+)*)\.)+([a-zA-Z0-9]*[-]{0,1}[a-zA-Z0-9])+|((192\.168(\.(([1]?[0-9]{0,2})|[2](([0-4][0-9]?)|([5][0-5]?)))){2})|((127.0.0\.1)))$" 
+                    ErrorMessage="*错误的邮箱格式" ControlToValidate="email" ValidationExpression="^(([\w\-]+)|(([\-_\.]+)){1})([0-9-a-zA-Z.]*)@((([0-9a-zA-Z]+(-[0-9a-zA-Z]+)*)\.)+([a-zA-Z0-9]*[-]{0,1}[a-zA-Z0-9])+|((192\.168(\.(([1]?[0-9]{0,2})|[2](([0-4][0-9]?)|([5][0-5]?)))){2})|((127.0.0\.1))))$" 
                     CssClass="msgstr" Display="Dynamic" 
                     meta:resourcekey="rv_ml2Resource1">*</asp:RegularExpressionValidator>
              </li>
