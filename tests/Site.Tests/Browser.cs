@@ -54,14 +54,14 @@ public sealed class Page
         }
         foreach (Match m in Regex.Matches(Html, "<select([^>]*)>(.*?)</select>", RegexOptions.Singleline))
         {
-            var a = Attrs(m.Groups[1].Value);
+            var a = Attrs("<select" + m.Groups[1].Value);
             if (!a.TryGetValue("name", out var name) || a.ContainsKey("disabled")) continue;
             var options = Regex.Matches(m.Groups[2].Value, "<option[^>]*>").Select(o => Attrs(o.Value)).ToList();
             var sel = options.FirstOrDefault(o => o.ContainsKey("selected")) ?? options.FirstOrDefault();
             if (sel != null) f[name] = sel.GetValueOrDefault("value", "");
         }
         foreach (Match m in Regex.Matches(Html, "<textarea([^>]*)>(.*?)</textarea>", RegexOptions.Singleline))
-            if (Attrs(m.Groups[1].Value).TryGetValue("name", out var name)) f[name] = WebUtility.HtmlDecode(m.Groups[2].Value).TrimStart('\r', '\n');
+            if (Attrs("<textarea" + m.Groups[1].Value).TryGetValue("name", out var name)) f[name] = WebUtility.HtmlDecode(m.Groups[2].Value).TrimStart('\r', '\n');
         return f;
     }
 

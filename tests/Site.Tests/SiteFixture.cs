@@ -26,16 +26,20 @@ public sealed class SiteFixture : IDisposable
         process = Process.Start(psi)!;
         process.ErrorDataReceived += (_, e) => { if (e.Data != null) Console.Error.WriteLine(e.Data); };
         process.BeginErrorReadLine();
-        var line = process.StandardOutput.ReadLine();
-        Assert.True(line != null && line.StartsWith("Site:"), "start.sh did not start: " + line);
-        using var http = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
-        for (var i = 0; ; i++)
+        try
         {
-            try { if (http.GetAsync(BaseUrl + "default.aspx").Result.IsSuccessStatusCode) break; }
-            catch when (i < 60) { }
-            if (i >= 60) throw new Exception("the site did not answer");
-            Thread.Sleep(1000);
+            var line = process.StandardOutput.ReadLine();
+            Assert.True(line != null && line.StartsWith("Site:"), "start.sh did not start: " + line);
+            using var http = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+            for (var i = 0; ; i++)
+            {
+                try { if (http.GetAsync(BaseUrl + "default.aspx").Result.IsSuccessStatusCode) break; }
+                catch when (i < 60) { }
+                if (i >= 60) throw new Exception("the site did not answer");
+                Thread.Sleep(1000);
+            }
         }
+        catch { Dispose(); throw; }
     }
 
     public Browser NewBrowser() => new(BaseUrl);
