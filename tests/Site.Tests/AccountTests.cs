@@ -21,10 +21,6 @@ public class AccountTests(SiteFixture site)
         return b;
     }
 
-    // Fields() leaves <select>s out
-    static string Selected(Page p, string id) => Regex.Match(Regex.Match(p.Html, "<select[^>]*id=\"\\w*_" + id + "\".*?</select>",
-        RegexOptions.Singleline).Value, "selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
-
     static Dictionary<string, (string, byte[])> Photo(string file) => new() { ["picupload"] = (file, new byte[9]) };
 
     static Page Verify(Browser b, string bh, string xm, string sfzh) =>
@@ -114,7 +110,7 @@ public class AccountTests(SiteFixture site)
         Assert.Contains("照片已经成功上传", p.TextOf("picmsg"));
         p = b.Get("opt_xx_jbxx.aspx?key=" + key);
         var f = p.Fields();
-        Assert.Equal("上海,IDjb1,5566,中共党员,东校区", string.Join(",", f[p.Name("jg")], f[p.Name("sfzh")], f[p.Name("qq")], Selected(p, "zzmm"), Selected(p, "xq")));
+        Assert.Equal("上海,IDjb1,5566,中共党员,东校区", string.Join(",", f[p.Name("jg")], f[p.Name("sfzh")], f[p.Name("qq")], f[p.Name("zzmm")], f[p.Name("xq")]));
         var pic = (string)site.Db("select pic from users_stu where bh='jb1'");
         var h = b.Get("opt_xx_xxhz.aspx?key=" + key);
         Assert.Contains("src=\"upfiles/u7k2q9/photo/" + pic + "\"", h.Html);
