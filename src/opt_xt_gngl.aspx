@@ -20,7 +20,9 @@
                     ShowDeleteButton="True" DeleteText="删除" />
             </Columns>
         </asp:GridView>
-        <asp:SqlDataSource ID="ds1" runat="server"></asp:SqlDataSource>
+        <asp:SqlDataSource ID="ds1" runat="server">
+            <SelectParameters><asp:Parameter Name="flm" /></SelectParameters>
+        </asp:SqlDataSource>
         <div class="dv_space">
             共 <asp:Label ID="recordcount" runat="server"></asp:Label> 项数据
         </div>
