@@ -16,14 +16,14 @@ public class AdminTests(SiteFixture site)
         return b.Get(page + "?key=" + Key(my));
     }
 
-    /// <summary>The login page's answer: 密码错误, or 用户信息校验结果 for an account let in with incomplete info.</summary>
+    /// <summary>The login page's answer (用户信息校验结果 for an account let in with incomplete info).</summary>
     string Login(string user, string password)
     {
         site.LogIn(user, password, out var page);
         return page.Html;
     }
 
-    /// <summary>The index (header not counted) and the HTML of the row of grid gv1 holding a text.</summary>
+    /// <summary>The index and HTML of the gv1 row holding a text.</summary>
     static (int index, string html) Row(Page p, string text)
     {
         var rows = Regex.Matches(Regex.Match(p.Html, "_gv1\".*?</table>", RegexOptions.Singleline).Value, "<tr.*?</tr>", RegexOptions.Singleline).ToList();
@@ -64,7 +64,7 @@ public class AdminTests(SiteFixture site)
         p = b.Get(p.Url.PathAndQuery);
         var filter = Form($"operation=Key&thepage=opt_xtrz.aspx&ip=127.0.0.1&contents=访问码错误 bad7&theobject=1&thedate={DateTime.Today:yyyy-MM-dd}");
         Assert.Equal("2", p.PostBack("sc_submit", "", filter).TextOf("recordcount")); // the page's and the master's key checks
-        foreach (var (field, value) in new[] { ("operation", "Log"), ("thepage", "zhwh.aspx"), ("ip", "10.0.0.7"), ("contents", "bad8"), ("theobject", "2"), ("thedate", $"{DateTime.Today.AddDays(-1):yyyy-MM-dd}") })
+        foreach (var (field, value) in Form($"operation=Log&thepage=zhwh.aspx&ip=10.0.0.7&contents=bad8&theobject=2&thedate={DateTime.Today.AddDays(-1):yyyy-MM-dd}"))
             Assert.Equal("0", p.PostBack("sc_submit", "", new(filter) { [field] = value }).TextOf("recordcount"));
         filter = new(filter) { ["operation"] = "Log", ["thepage"] = "", ["contents"] = "" };
         p = p.PostBack("sc_submit", "", filter).PostBack("gv1", "Select$0", filter);
@@ -172,8 +172,7 @@ public class AdminTests(SiteFixture site)
     public void Accounts_are_added_from_pasted_lines_or_an_xls_file_leaving_out_login_names_that_exist()
     {
         var roles = Form("add_roles=stu&add_dw=02");
-        var p = Open("opt_xt_yhtj.aspx", out var b);
-        p = p.Post("upload", new(roles) { ["add_users"] = "add7a,pw7,name7a,男\n2026001,x,y\nadd7b" });
+        var p = Open("opt_xt_yhtj.aspx", out var b).Post("upload", new(roles) { ["add_users"] = "add7a,pw7,name7a,男\n2026001,x,y\nadd7b" });
         Assert.EndsWith("以下用户已存在，数据被忽略： 2026001,", p.TextOf("sysmsg"));
         Assert.Equal("2", p.TextOf("rc2"));
         Assert.Equal("新增 2 个账号", p.Post("addusers", roles).TextOf("sysmsg"));
