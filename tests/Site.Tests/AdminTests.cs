@@ -121,12 +121,22 @@ public class AdminTests(SiteFixture site)
     }
 
     [Fact]
-    public void The_blacklist_check_finds_no_ip_without_injection_logs_and_clearing_an_empty_list_fails()
+    public void The_blacklist_check_adds_ips_with_over_20_injection_logs_which_are_toggled_deleted_and_cleared()
     {
-        var p = Open("opt_xt_hmd.aspx", out _).Post("CheckInj");
-        Assert.Equal("发现 0 个近一个月内恶意攻击超过 20 次的新IP", p.TextOf("pn_msg"));
-        Assert.Equal(0L, site.Db("select count(*) from sys_badips"));
+        var p = Open("opt_xt_hmd.aspx", out _);
         Assert.Equal("清空黑名单失败，请重试", p.Post("DeleteAll").TextOf("pn_msg"));
+        site.Exec(string.Concat(Enumerable.Repeat("insert into [sys_logs] (time, ip, operation) values (getdate(), '127.0.0.77', 'Inj');", 21)));
+        site.Exec("insert into [sys_logs] (time, ip, operation) values (getdate(), '127.0.0.78', 'Inj')");
+        Assert.Equal("发现 1 个近一个月内恶意攻击超过 20 次的新IP", (p = p.Post("CheckInj")).TextOf("pn_msg"));
+        Assert.Equal("127.0.0.77|21|1", site.Db("select ip||'|'||injtimes||'|'||isbad from sys_badips"));
+        p = p.PostBack("gv1", "Select$0");
+        Assert.Equal(0L, site.Db("select isbad from sys_badips"));
+        p = p.PostBack("gv1", "Select$0");
+        Assert.Equal(1L, site.Db("select isbad from sys_badips"));
+        Assert.Equal("删除IP 127.0.0.77 成功", (p = p.PostBack("gv1", "Delete$0")).TextOf("pn_msg"));
+        Assert.Equal("发现 1 个近一个月内恶意攻击超过 20 次的新IP", (p = p.Post("CheckInj")).TextOf("pn_msg"));
+        Assert.Equal("清空黑名单成功", p.Post("DeleteAll").TextOf("pn_msg"));
+        Assert.Equal(0L, site.Db("select count(*) from sys_badips"));
     }
 
     [Fact]

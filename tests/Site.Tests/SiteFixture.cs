@@ -1,4 +1,6 @@
 using System.Diagnostics;
+using System.Text.RegularExpressions;
+using Microsoft.Data.SqlClient;
 using Microsoft.Data.Sqlite;
 using Xunit;
 
@@ -60,6 +62,16 @@ public sealed class SiteFixture : IDisposable
         using var cmd = cn.CreateCommand();
         cmd.CommandText = sql;
         return cmd.ExecuteScalar();
+    }
+
+    /// <summary>Runs T-SQL through the SQL Server stand-in, as the site does (for data no page writes).</summary>
+    public void Exec(string sql)
+    {
+        var port = Regex.Match(File.ReadAllText(Path.Combine(Root, "src/Web.config")), @"127\.0\.0\.1,(\d+)").Groups[1].Value;
+        using var cn = new SqlConnection($"Data Source=127.0.0.1,{port};User ID=sa;Password=site;Encrypt=false");
+        cn.Open();
+        using var cmd = new SqlCommand(sql, cn);
+        cmd.ExecuteNonQuery();
     }
 
     public void Dispose()
