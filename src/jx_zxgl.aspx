@@ -2,11 +2,11 @@
 
 <asp:Content ContentPlaceHolderID="MainContent" runat="Server">
     管理机构
-        <asp:DropDownList ID="pn_gldw" runat="server" CssClass="x120" AutoPostBack="True" 
+        <asp:DropDownList ID="pn_gldw" runat="server" CssClass="x120" AutoPostBack="True" OnSelectedIndexChanged="databind" 
                 meta:resourcekey="pn_gldwResource1">
         </asp:DropDownList>
     预约时段
-        <asp:DropDownList ID="pn_yydate" runat="server" CssClass="x120" AutoPostBack="True" 
+        <asp:DropDownList ID="pn_yydate" runat="server" CssClass="x120" AutoPostBack="True" OnSelectedIndexChanged="databind" 
                 meta:resourcekey="pn_yydateResource1">
         </asp:DropDownList>
     <asp:Label ID="Label1" runat="server" 
