@@ -12,9 +12,9 @@ DATA_DIR=$(mkdir -p "${DATA_DIR:-data}" && cd "${DATA_DIR:-data}" && pwd)
 mkdir -p "$DATA_DIR/tmp"
 
 [ -f src/bin/Site.dll ] && [ -z "$(find src -name '*.cs' -newer src/bin/Site.dll -not -path 'src/obj/*' | head -1)" ] \
-  || dotnet build src/Site.csproj -nologo -v q
+  || dotnet build src/Site.csproj -nologo -v q >&2
 [ -f stubs/SqlServer/bin/SqlServer.dll ] && [ -z "$(find stubs/SqlServer -name '*.cs' -newer stubs/SqlServer/bin/SqlServer.dll -not -path '*/obj/*' | head -1)" ] \
-  || dotnet build stubs/SqlServer/SqlServer.csproj -nologo -v q -o stubs/SqlServer/bin
+  || dotnet build stubs/SqlServer/SqlServer.csproj -nologo -v q -o stubs/SqlServer/bin >&2
 
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null; wait 2>/dev/null' EXIT
