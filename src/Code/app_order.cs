@@ -14,17 +14,23 @@ public class app_order
     private const int LockDays = 14;
     private SqlDatacns dc = new SqlDatacns();
 
+    private static IEnumerable<ListItem> Days(int days)
+    {
+        for (int i = 0; i < days; i++)
+        {
+            DateTime d = DateTime.Today.AddDays(i);
+            yield return new ListItem(d.ToString("yyyy-MM-dd ddd", new System.Globalization.CultureInfo("zh-CN")), d.ToString("yyyy-MM-dd"));
+        }
+    }
+
     /// <summary>
     /// 自今天起 days 天的可约日期
     /// </summary>
     public void SetOrderDates(DropDownList ddl, int days)
     {
         ddl.Items.Clear();
-        for (int i = 0; i < days; i++)
-        {
-            DateTime d = DateTime.Today.AddDays(i);
-            ddl.Items.Add(new ListItem(d.ToString("yyyy-MM-dd ddd", new System.Globalization.CultureInfo("zh-CN")), d.ToString("yyyy-MM-dd")));
-        }
+        foreach (ListItem li in Days(days))
+            ddl.Items.Add(li);
     }
 
     /// <summary>
@@ -32,18 +38,12 @@ public class app_order
     /// </summary>
     public void SetOrderDates(CheckBoxList cbl, string dw)
     {
-        SetOrderDates(ddl: null, cbl: cbl);
-        foreach (ListItem li in cbl.Items)
-            li.Selected = (int)dc.Scl("select count(*) from [zy_dwlock] where zydw=@dw and zytime=@t", new SqlParameter("@dw", dw), new SqlParameter("@t", li.Value)) > 0;
-    }
-
-    private void SetOrderDates(DropDownList ddl, CheckBoxList cbl)
-    {
-        DropDownList tmp = new DropDownList();
-        SetOrderDates(tmp, LockDays);
         cbl.Items.Clear();
-        foreach (ListItem li in tmp.Items)
-            cbl.Items.Add(new ListItem(li.Text, li.Value));
+        foreach (ListItem li in Days(LockDays))
+        {
+            li.Selected = (int)dc.Scl("select count(*) from [zy_dwlock] where zydw=@dw and zytime=@t", new SqlParameter("@dw", dw), new SqlParameter("@t", li.Value)) > 0;
+            cbl.Items.Add(li);
+        }
     }
 
     /// <summary>
