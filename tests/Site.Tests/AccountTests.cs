@@ -7,15 +7,13 @@ namespace Site.Tests;
 [Collection("site")]
 public class AccountTests(SiteFixture site)
 {
-    static string Key(Page p) => Regex.Match(p.Url.Query, "key=([^&]+)").Groups[1].Value;
-
     /// <summary>Staff adds a student (unit 01, password pw1), who saves his identity and contact info.</summary>
     Browser Student(string name, out string key)
     {
         var staff = site.LogIn("admin", "admin123", out var my);
-        staff.Get("opt_xt_yhtj.aspx?key=" + Key(my)).Post("upload", new() { ["add_users"] = name + ",pw1,,男" }).Post("addusers", new() { ["add_dw"] = "01" });
+        staff.Get("opt_xt_yhtj.aspx?key=" + my.Key).Post("upload", new() { ["add_users"] = name + ",pw1,,男" }).Post("addusers", new() { ["add_dw"] = "01" });
         var b = site.LogIn(name, "pw1", out _);
-        key = Key(b.Get("login.aspx"));
+        key = (b.Get("login.aspx")).Key;
         Assert.Equal("身份信息已经成功保存 联系信息已经成功保存", b.Get("opt_xx_jbxx.aspx?key=" + key).Post("usinf_submit", new()
             { ["xm"] = "学" + name, ["mz"] = "汉族", ["sfzh"] = "ID" + name, ["yddh"] = "137", ["email"] = name + "@x.cn" }).TextOf("e_message"));
         return b;
@@ -125,7 +123,7 @@ public class AccountTests(SiteFixture site)
     {
         var b = Student("hz1", out var key);
         var staff = site.LogIn("admin", "admin123", out var my);
-        var h = staff.Get($"opt_xx_xxhz.aspx?uid={site.Db("select id from sys_users where username='hz1'")}&key={Key(my)}");
+        var h = staff.Get($"opt_xx_xxhz.aspx?uid={site.Db("select id from sys_users where username='hz1'")}&key={my.Key}");
         Assert.Equal("学hz1", h.TextOf("inf_xm"));
         Assert.Contains("src=\"images/user.jpg\"", h.Html);
         Assert.Equal("学hz1", b.Get($"opt_xx_xxhz.aspx?uid=1&key={key}").TextOf("inf_xm"));
@@ -135,15 +133,15 @@ public class AccountTests(SiteFixture site)
     public void Card_binding_shows_the_card_cut_to_16_or_asks_for_it()
     {
         var b = site.LogIn("2026001", "123456", out var my);
-        var p = b.Get("opt_xx_cardbind.aspx?cardno=1234567890123456789&key=" + Key(my));
+        var p = b.Get("opt_xx_cardbind.aspx?cardno=1234567890123456789&key=" + my.Key);
         Assert.Equal("1234567890123456 2026001 卡片绑定成功，下次您可以直接刷卡登录", string.Join(" ", p.TextOf("e_cardno"), p.TextOf("e_username"), p.TextOf("e_msg")));
-        Assert.Equal("请在一体机刷卡标志处读取卡片信息", b.Get("opt_xx_cardbind.aspx?key=" + Key(my)).TextOf("e_msg"));
+        Assert.Equal("请在一体机刷卡标志处读取卡片信息", b.Get("opt_xx_cardbind.aspx?key=" + my.Key).TextOf("e_msg"));
     }
 
     [Fact]
     public void ShowImages_opens()
     {
         var b = site.LogIn("2026001", "123456", out var my);
-        Assert.Contains("图片展示", b.Get("ShowImages.aspx?key=" + Key(my)).Text);
+        Assert.Contains("图片展示", b.Get("ShowImages.aspx?key=" + my.Key).Text);
     }
 }

@@ -8,12 +8,10 @@ namespace Site.Tests;
 [Collection("site")]
 public class AdminTests(SiteFixture site)
 {
-    static string Key(Page p) => Regex.Match(p.Url.Query, "key=([^&]+)").Groups[1].Value;
-
     Page Open(string page, out Browser b)
     {
         b = site.LogIn(SiteFixture.Staff, SiteFixture.StaffPassword, out var my);
-        return b.Get(page + "?key=" + Key(my));
+        return b.Get(page + "?key=" + my.Key);
     }
 
     /// <summary>The login page's answer (用户信息校验结果 for an account let in with incomplete info).</summary>
@@ -69,7 +67,7 @@ public class AdminTests(SiteFixture site)
         filter = new(filter) { ["operation"] = "Log", ["thepage"] = "", ["contents"] = "" };
         p = p.PostBack("sc_submit", "", filter).PostBack("gv1", "Select$0", filter);
         Assert.Equal("用户信息：admin sir 管理员 13800000001", p.TextOf("msg_userinf"));
-        Assert.Contains("opt_xx_xxhz.aspx?fid=7&amp;uid=1&amp;key=" + Key(p), p.Html);
+        Assert.Contains("opt_xx_xxhz.aspx?fid=7&amp;uid=1&amp;key=" + p.Key, p.Html);
         var days = " from (select count(*) c from sys_logs where operation in ('Log','Sso') group by substr(time,1,10))";
         Assert.Equal($"Max:{site.Db("select max(c)" + days)}, Min:{site.Db("select min(c)" + days)}, Avg:{site.Db("select cast(avg(c) as int)" + days)}",
             p.PostBack("sc_stat").TextOf("msg_panel"));
@@ -145,7 +143,7 @@ public class AdminTests(SiteFixture site)
         var p = Open("opt_xt_gngl.aspx", out var b);
         foreach (var title in new[] { "right7a", "right7b" })
             p = p.Post("add", Form("pn_lm=1")).Post("clk_save", Form($"lmfid=1&lmtitle={title}&lmtaxis=95&lmlink=opt_qx7.aspx")).Post("Back");
-        p = b.Get("opt_xt_qxgl.aspx?key=" + Key(p));
+        p = b.Get("opt_xt_qxgl.aspx?key=" + p.Key);
         string Box(string title) => Regex.Match(Row(p, title).html, "name=\"(.*?)\"").Groups[1].Value;
         Dictionary<string, string> Tick(string role, string action) => Form($"pn_roles={role}&sel_ex={action}&{Box("right7a")}=on&{Box("right7b")}=on");
         Assert.Equal("请选择用户角色", p.Post("sel_submit", Tick("", "add")).TextOf("msg_panel"));
@@ -164,7 +162,7 @@ public class AdminTests(SiteFixture site)
         var roles = Form("add_roles=teacher&add_dw=01");
         var p = Open("opt_xt_yhtj.aspx", out var b).Post("upload", new(roles) { ["add_users"] = "user7,old7,name7" }).Post("addusers", roles);
         var search = Form("list_userkind=sir&list_role=teacher&yx=01&sc_bh=user7&sc_xm=name7");
-        p = b.Get("opt_xt_yhgl.aspx?key=" + Key(p)).Post("sc_submit", search);
+        p = b.Get("opt_xt_yhgl.aspx?key=" + p.Key).Post("sc_submit", search);
         Assert.Equal("1", p.TextOf("recordcount"));
         p = p.PostBack("gv1", "Edit$0", search);
         var edit = Form($"e_usname={SiteFixture.Staff}&e_newpsw=new7&e_email=u7@school.edu.cn&e_ssdw=02&e_role=admin&e_yhbh=B7");

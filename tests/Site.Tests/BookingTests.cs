@@ -8,7 +8,6 @@ namespace Site.Tests;
 [Collection("site")]
 public class BookingTests(SiteFixture site)
 {
-    static string Key(Page p) => Regex.Match(p.Url.Query, "key=([^&]+)").Groups[1].Value;
     static string Day(int n) => DateTime.Today.AddDays(n).ToString("yyyy-MM-dd");
     static string Link(Page p, string s) => Regex.Match(p.Html, "href=\"(\\?[^\"]*" + s + "[^\"]*)\"").Groups[1].Value.Replace("&amp;", "&");
     static string Row(Page p, string s) => p.Html.Split("<tr").Skip(2).ToList().FindIndex(r => r.Contains(s)) + ""; // gv1 is the only table
@@ -29,7 +28,7 @@ public class BookingTests(SiteFixture site)
     void Staff(string unit, params int[] res)
     {
         a = site.LogIn("admin", "admin123", out var p);
-        k = Key(p);
+        k = p.Key;
         A("bg_jxgl_zycsgl.aspx").PostBack("pn_adddw", "", new() { ["pn_dwcode"] = unit, ["pn_dwname"] = "馆" + unit });
         foreach (var n in res)
             A("opt_jx_zygl.aspx").PostBack("add").Post("e_submit", new() { ["e_gldw"] = unit, ["e_bh"] = "RK" + n, ["e_mc"] = "机RK" + n, ["e_kzqip"] = "127.0.5." + n, ["e_isopen"] = "on" });
@@ -40,7 +39,7 @@ public class BookingTests(SiteFixture site)
     {
         A("opt_xt_yhtj.aspx").Post("upload", new() { ["add_users"] = Regex.Replace(names, "\\w+", "$0,123456,$0") }).Post("addusers");
         var b = site.LogIn(names.Split('\n')[0], "123456", out _);
-        key = Key(b.Get("login.aspx"));
+        key = (b.Get("login.aspx")).Key;
         return b;
     }
 

@@ -30,6 +30,9 @@ public sealed class Page
     public string Html { get; }
     public Page(Browser browser, Uri url, string html) => (this.browser, Url, Html) = (browser, url, html);
 
+    /// <summary>The access code the page was opened with (?key=).</summary>
+    public string Key => Regex.Match(Url.Query, "key=([^&]+)").Groups[1].Value;
+
     /// <summary>The page's text with tags removed and entities decoded.</summary>
     public string Text => WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(Html, "<script.*?</script>", "", RegexOptions.Singleline), "<[^>]+>", " "));
 

@@ -7,14 +7,12 @@ namespace Site.Tests;
 [Collection("site")]
 public class SignInTests(SiteFixture site)
 {
-    static string Key(Page p) => Regex.Match(p.Url.Query, "key=([^&]+)").Groups[1].Value;
-
     [Fact]
     public void Login_lands_on_my_info_with_a_key_and_the_master_shows_the_user()
     {
         site.LogIn(SiteFixture.Student, SiteFixture.StudentPassword, out var page);
         Assert.EndsWith("/opt_xx_myinfor.aspx", page.Url.AbsolutePath);
-        Assert.NotEqual("", Key(page));
+        Assert.NotEqual("", page.Key);
         Assert.Contains("我的信息 [ 学生 2026001 张三 ]", page.Text);
         Assert.Contains("资源预约", page.TextOf("nav"));
         Assert.DoesNotContain("系统管理", page.TextOf("nav"));
@@ -42,7 +40,7 @@ public class SignInTests(SiteFixture site)
     public void A_user_with_incomplete_info_is_told_so()
     {
         var staff = site.LogIn(SiteFixture.Staff, SiteFixture.StaffPassword, out var my);
-        staff.Get("opt_xt_yhtj.aspx?key=" + Key(my)).Post("upload", new() { ["add_users"] = "noinfo,123456,,男" }).Post("addusers");
+        staff.Get("opt_xt_yhtj.aspx?key=" + my.Key).Post("upload", new() { ["add_users"] = "noinfo,123456,,男" }).Post("addusers");
         site.LogIn("noinfo", "123456", out var page);
         Assert.Contains("用户信息校验结果", page.Html);
         Assert.Contains("姓名为空", page.Html);
@@ -55,7 +53,7 @@ public class SignInTests(SiteFixture site)
         var home = page.PostBack("logout");
         Assert.EndsWith("/default.aspx", home.Url.AbsolutePath);
         Assert.Contains("登录", home.TextOf("login"));
-        Assert.EndsWith("/login.aspx", b.Get("opt_xx_myinfor.aspx?key=" + Key(page)).Url.AbsolutePath);
+        Assert.EndsWith("/login.aspx", b.Get("opt_xx_myinfor.aspx?key=" + page.Key).Url.AbsolutePath);
     }
 
     [Fact]
@@ -75,8 +73,8 @@ public class SignInTests(SiteFixture site)
         Assert.EndsWith("/login.aspx", site.NewBrowser().Get("opt_xt_yhgl.aspx?key=x").Url.AbsolutePath);
         var b = site.LogIn(SiteFixture.Student, SiteFixture.StudentPassword, out var page);
         // login.aspx sends a logged-in user on to his own page
-        Assert.EndsWith("/opt_xx_myinfor.aspx", b.Get("opt_xt_yhgl.aspx?key=" + Key(page)).Url.AbsolutePath);
+        Assert.EndsWith("/opt_xx_myinfor.aspx", b.Get("opt_xt_yhgl.aspx?key=" + page.Key).Url.AbsolutePath);
         Assert.EndsWith("/opt_xx_myinfor.aspx", b.Get("zhwh.aspx?key=wrong").Url.AbsolutePath);
-        Assert.Contains("账号维护", b.Get("zhwh.aspx?key=" + Key(page)).TextOf("right_h"));
+        Assert.Contains("账号维护", b.Get("zhwh.aspx?key=" + page.Key).TextOf("right_h"));
     }
 }
