@@ -51,7 +51,7 @@ public class Userinf_Com : Userinf
     /// <summary>
     /// 确保 users_stu 中有该用户的记录
     /// </summary>
-    private void EnsureStu()
+    public void EnsureStu()
     {
         dc.Exc("insert into [users_stu] (id, bh) select id, bh from [sys_users] where id=@id and id not in (select id from [users_stu])", new SqlParameter("@id", userid));
     }

@@ -27,9 +27,8 @@ public class app_userpic
     /// </summary>
     public void SaveToDb(string filename)
     {
-        SqlDatacns dc = new SqlDatacns();
-        dc.Exc("insert into [users_stu] (id, bh) select id, bh from [sys_users] where id=@id and id not in (select id from [users_stu])", new SqlParameter("@id", user.userid));
-        dc.Exc("update [users_stu] set pic=@pic where id=@id", new SqlParameter("@pic", filename), new SqlParameter("@id", user.userid));
+        user.EnsureStu();
+        new SqlDatacns().Exc("update [users_stu] set pic=@pic where id=@id", new SqlParameter("@pic", filename), new SqlParameter("@id", user.userid));
         user.picfilename = filename;
     }
 }
