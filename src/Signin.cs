@@ -22,7 +22,7 @@ public partial class Signin : System.Web.UI.Page
         if (ch.CheckIP(ip, key))
         {
             SqlDatacns cnn = new SqlDatacns();
-            object[] res = cnn.DBtopline("select z.mc, o.username from [zy_list] z left join [zy_orders] o on z.id=o.zyid and o.zytime='" + DateTime.Today.ToString("yyyy-MM-dd") + "' where z.kzqip='" + (ip == null ? "" : ip.Replace("'", "''")) + "'");
+            object[] res = cnn.DBtopline("select z.mc, o.username from [zy_list] z left join [zy_orders] o on z.id=o.zyid where z.kzqip='" + (ip == null ? "" : ip.Replace("'", "''")) + "'");
             if (res.Length > 0)
             {
                 e_macname.Text = res[0].ToString();

@@ -8,7 +8,7 @@
 
         <asp:GridView ID="gv1" runat="server" CellPadding="4">
         </asp:GridView>
-        <asp:SqlDataSource ID="ds1" runat="server"></asp:SqlDataSource>
+        <asp:SqlDataSource ID="ds1" runat="server" ConnectionString="<%$ ConnectionStrings:constr %>"></asp:SqlDataSource>
         <div class="dv_space">
             共 <asp:Label ID="recordcount" runat="server"></asp:Label> 项数据
         </div>

@@ -21,11 +21,12 @@ public class SqlDatacns
     }
 
     /// <summary>
-    /// 返回首行首列
+    /// 返回首行首列，数据库拒绝该语句时为 null
     /// </summary>
     public object Scl(string sql, params SqlParameter[] ps)
     {
-        return Run(sql, ps, c => c.ExecuteScalar());
+        try { return Run(sql, ps, c => c.ExecuteScalar()); }
+        catch (SqlException) { return null; }
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ public class Userinf_Com : Userinf
     public string bh = "", xb = "", mz = "", yddh = "";
     public string jg = "", zjlx = "", sfzh = "", csrq = "", zzmm = "";
     public string xq = "", yddhs = "", ssdh = "", ss = "", qq = "", yjdz = "", yzbm = "";
-    public string picfilename = "", cc = "";
+    public string cc = "";
     public int xz;
 
     public Userinf_Com(int id)
@@ -18,13 +18,25 @@ public class Userinf_Com : Userinf
             return;
         object[] o = dc.DBtopline("select bh, xb, mz, yddh from [sys_users] where id=@id", new SqlParameter("@id", id));
         bh = o[0].ToString(); xb = o[1].ToString(); mz = o[2].ToString(); yddh = o[3].ToString();
-        o = dc.DBtopline("select jg, zjlx, sfzh, csrq, zzmm, xq, yddhs, ssdh, ss, qq, yjdz, yzbm, pic, cc, xz from [users_stu] where id=@id", new SqlParameter("@id", id));
+        o = dc.DBtopline("select jg, zjlx, sfzh, csrq, zzmm, xq, yddhs, ssdh, ss, qq, yjdz, yzbm, cc, xz from [users_stu] where id=@id", new SqlParameter("@id", id));
         if (o.Length == 0)
             return;
         jg = o[0].ToString(); zjlx = o[1].ToString(); sfzh = o[2].ToString(); csrq = o[3].ToString(); zzmm = o[4].ToString();
         xq = o[5].ToString(); yddhs = o[6].ToString(); ssdh = o[7].ToString(); ss = o[8].ToString(); qq = o[9].ToString();
-        yjdz = o[10].ToString(); yzbm = o[11].ToString(); picfilename = o[12].ToString(); cc = o[13].ToString();
-        xz = o[14] is DBNull ? 0 : Convert.ToInt32(o[14]);
+        yjdz = o[10].ToString(); yzbm = o[11].ToString(); cc = o[12].ToString();
+        xz = o[13] is DBNull ? 0 : Convert.ToInt32(o[13]);
+    }
+
+    /// <summary>
+    /// 照片文件名，读取时取自 users_stu
+    /// </summary>
+    public string picfilename
+    {
+        get
+        {
+            object o = dc.Scl("select pic from [users_stu] where id=@id", new SqlParameter("@id", userid));
+            return o == null ? "" : o.ToString();
+        }
     }
 
     /// <summary>

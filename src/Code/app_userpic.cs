@@ -29,6 +29,5 @@ public class app_userpic
     {
         user.EnsureStu();
         new SqlDatacns().Exc("update [users_stu] set pic=@pic where id=@id", new SqlParameter("@pic", filename), new SqlParameter("@id", user.userid));
-        user.picfilename = filename;
     }
 }

@@ -104,11 +104,12 @@ public class AccountTests(SiteFixture site)
     {
         var b = Student("jb1", out var key);
         var p = b.Get("opt_xx_jbxx.aspx?key=" + key).Post("usinf_submit", new() { ["jg"] = "上海", ["zzmm"] = "中共党员", ["xq"] = "东校区", ["qq"] = "5566" }, Photo("me.jpg"));
-        Assert.Contains("照片已经成功上传", p.TextOf("picmsg"));
+        var pic = (string)site.Db("select pic from users_stu where bh='jb1'");
+        Assert.Contains("照片已经成功上传 <a href='upfiles/u7k2q9/photo/" + pic + "'", p.Html);
+        Assert.Equal(new string('\0', 9), b.Get("upfiles/u7k2q9/photo/" + pic).Html);
         p = b.Get("opt_xx_jbxx.aspx?key=" + key);
         var f = p.Fields();
         Assert.Equal("上海,IDjb1,5566,中共党员,东校区", string.Join(",", f[p.Name("jg")], f[p.Name("sfzh")], f[p.Name("qq")], f[p.Name("zzmm")], f[p.Name("xq")]));
-        var pic = (string)site.Db("select pic from users_stu where bh='jb1'");
         var h = b.Get("opt_xx_xxhz.aspx?key=" + key);
         Assert.Contains("src=\"upfiles/u7k2q9/photo/" + pic + "\"", h.Html);
         Assert.Equal("上海 中共党员", h.TextOf("inf_jg") + " " + h.TextOf("inf_zzmm"));
