@@ -16,9 +16,10 @@ public sealed class Browser
     internal Page Send(HttpRequestMessage req)
     {
         var res = http.Send(req);
-        var html = res.Content.ReadAsStringAsync().Result;
+        var body = res.Content.ReadAsByteArrayAsync().Result;
+        var html = System.Text.Encoding.UTF8.GetString(body);
         if (res.StatusCode != HttpStatusCode.OK) throw new Exception($"{(int)res.StatusCode} at {res.RequestMessage!.RequestUri}: {html}");
-        return new Page(this, res.RequestMessage!.RequestUri!, html);
+        return new Page(this, res.RequestMessage!.RequestUri!, html, body);
     }
 }
 
@@ -28,7 +29,9 @@ public sealed class Page
     readonly Browser browser;
     public Uri Url { get; }
     public string Html { get; }
-    public Page(Browser browser, Uri url, string html) => (this.browser, Url, Html) = (browser, url, html);
+    /// <summary>The response as it came, e.g. a downloaded file.</summary>
+    public byte[] Body { get; }
+    public Page(Browser browser, Uri url, string html, byte[] body) => (this.browser, Url, Html, Body) = (browser, url, html, body);
 
     /// <summary>The access code the page was opened with (?key=).</summary>
     public string Key => Regex.Match(Url.Query, "key=([^&]+)").Groups[1].Value;

@@ -92,7 +92,7 @@ public class ResourceTests(SiteFixture site)
         var s = p.PostBack("gv1", Arg(p, "Select", "2026001"));
         Assert.EndsWith("/opt_xx_xxhz.aspx", s.Url.AbsolutePath);
         Assert.Contains("11010120080101001x", s.Text);
-        Assert.Contains("2026001 张三", T(Exported("opt_xscx.aspx", "export", V("sc_submit", "1", "sc_value", "张三"))));
+        Assert.Contains("2026001 张三", T(Exported(Open("opt_xscx.aspx").Post("sc_submit", V("sc_value", "张三")), "export", out _)));
     }
 
     [Fact]
@@ -122,30 +122,39 @@ public class ResourceTests(SiteFixture site)
         Assert.Contains("验证码错误", site.NewBrowser().Get("Export.aspx?key=x&title=t").TextOf("head"));
         var s = site.LogIn(SiteFixture.Student, SiteFixture.StudentPassword, out var my);
         Assert.Contains("权限检查未通过", s.Get("Export.aspx" + my.Url.Query + "&title=t").TextOf("head"));
-        var x = Exported("opt_jx_zygl.aspx", "pn_pn_export", V("__EVENTTARGET", "pn_lx", "pn_lx", "多媒体教室"));
+        var x = Exported(Type("多媒体教室"), "pn_pn_export", out _);
         Assert.Equal("清单", x.TextOf("head"));
         Assert.Contains("3 01 多媒体教室 JS-101", T(x));
         Assert.DoesNotContain("PC-001", T(x));
     }
 
-    /// <summary>As staff, queries on a page, exports, and opens Export.aspx with a title. Stops at the redirect: untitled,
-    /// Export takes its .xls branch (no OLE DB on Mono; the failed connection's finalizer kills the server).</summary>
-    Page Exported(string url, string link, Dictionary<string, string> query)
+    [Fact]
+    public void Export_gives_an_xls_of_the_listed_rows_and_the_site_stays_up()
     {
-        var c = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(site.BaseUrl) };
-        HttpResponseMessage r = null;
-        Page Go(string u, Page p = null, Dictionary<string, string> v = null)
+        var l = Type("多媒体教室");
+        Exported(l, "pn_pn_export", out var xls);
+        System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+        using var r = ExcelDataReader.ExcelReaderFactory.CreateReader(new MemoryStream(xls));
+        while (r.Name != "tmp") Assert.True(r.NextResult());
+        var rows = new List<string[]>();
+        while (r.Read()) rows.Add(Enumerable.Range(0, r.FieldCount).Select(i => r.GetValue(i)?.ToString()).ToArray());
+        Assert.Equal(new[] { "序号", "编号", "管理单位", "类型", "设备编号" }, rows[0][..5]);
+        Assert.Equal(int.Parse(l.TextOf("recordcount")), rows.Count - 1);
+        for (var i = 1; i < rows.Count; i++)
         {
-            var f = p?.Fields();
-            foreach (var (k, x) in v ?? new()) f[p.Name(k)] = k == "__EVENTTARGET" ? p.Name(x) : x;
-            r = f == null ? c.GetAsync(u).Result : c.PostAsync(u, new FormUrlEncodedContent(f)).Result;
-            return new Page(null, new Uri(c.BaseAddress, u), r.Content.ReadAsStringAsync().Result);
+            Assert.Equal(i + "", rows[i][0]);
+            Assert.Contains(string.Join(" ", rows[i][1..^1]), T(l));
         }
-        Go("login.aspx", Go("login.aspx"), V("log_username", "admin", "log_password", "admin123", "logon", "1"));
-        var key = Regex.Match(r.Headers.Location.OriginalString, "\\?key=\\w+").Value;
-        Go(url + key, Go(url + key, Go(url + key), query), V("__EVENTTARGET", link));
-        Assert.EndsWith("/Export.aspx" + key, r.Headers.Location.OriginalString);
-        return Go("Export.aspx" + key + "&title=清单");
+        Assert.Contains("JS-101", T(Open("opt_jx_zygl.aspx")));
+    }
+
+    /// <summary>Presses 导出 on a listed page: the browser follows the redirects to the .xls; then Export.aspx with a title.</summary>
+    Page Exported(Page listed, string link, out byte[] xls)
+    {
+        var x = listed.PostBack(link);
+        Assert.EndsWith("/upfiles/u7k2q9/temp/1.xls", x.Url.AbsolutePath);
+        xls = x.Body;
+        return b.Get("Export.aspx" + key + "&title=清单");
     }
 
     /// <summary>An .xlsx of rows "a,b;c,d" with the parts ExcelDataReader reads.</summary>
