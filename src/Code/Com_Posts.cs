@@ -6,7 +6,6 @@ using System;
 public class Com_Posts
 {
     private static string cache;
-    private static int cachedTop;
 
     public static void Load()
     {
@@ -15,11 +14,8 @@ public class Com_Posts
 
     public static string GetPostsString(int top)
     {
-        if (cache == null || cachedTop != top)
-        {
+        if (cache == null)
             cache = Posts.PostsList("", "", top);
-            cachedTop = top;
-        }
         return cache;
     }
 }

@@ -50,7 +50,7 @@ public class ControlSetting
         SetCheckValues(cbl, selected);
     }
 
-    public void SetCheckValues(CheckBoxList cbl, string selected)
+    private void SetCheckValues(CheckBoxList cbl, string selected)
     {
         string list = "," + (selected ?? "").Replace(" ", "") + ",";
         foreach (ListItem li in cbl.Items)

@@ -23,7 +23,10 @@ public class DataSetFromFile
                     if (head)
                     {
                         for (int i = 0; i < reader.FieldCount; i++)
-                            dt.Columns.Add(Convert.ToString(reader.GetValue(i)) is string s && s != "" && !dt.Columns.Contains(s) ? s : "F" + (i + 1));
+                        {
+                            string s = Convert.ToString(reader.GetValue(i));
+                            dt.Columns.Add(s != "" && !dt.Columns.Contains(s) ? s : "F" + (i + 1));
+                        }
                         head = false;
                         continue;
                     }

@@ -22,7 +22,7 @@ public class Userinf
     /// <summary>
     /// 按条件读取账号，成功返回 true
     /// </summary>
-    protected virtual bool Load(string where, SqlParameter p)
+    protected bool Load(string where, SqlParameter p)
     {
         object[] o = dc.DBtopline("select u.id, u.username, u.password, u.email, u.userkind, u.roles, u.yx, u.subyx, y.name, u.xm from [sys_users] u left join [code_dw_yx] y on y.code=u.yx where " + where, p);
         if (o.Length == 0)

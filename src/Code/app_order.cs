@@ -10,7 +10,7 @@ using System.Web.UI.WebControls;
 public class app_order
 {
     public string[] types = { "PC终端", "多媒体教室", "实验室", "会议室" };
-    public static readonly string[] PeriodNames = { "第一节", "第二节", "第三节", "第四节", "第五节", "第六节", "第七节", "第八节" };
+    private static readonly string[] PeriodNames = { "第一节", "第二节", "第三节", "第四节", "第五节", "第六节", "第七节", "第八节" };
     private const int LockDays = 14;
     private SqlDatacns dc = new SqlDatacns();
 

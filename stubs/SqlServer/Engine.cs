@@ -1,4 +1,5 @@
-// Execution on SQLite: catalog of declared types, T-SQL helper functions, result typing.
+// Part of the stand-in for SQL Server (see Program.cs): execution on SQLite, catalog of declared types,
+// T-SQL helper functions, result typing.
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -110,40 +111,9 @@ static class Funcs
 		if (d == null) return Str(v);
 		string f = Convert.ToInt32(N(style) ?? 0L) switch
 		{
-			101 => "MM/dd/yyyy", 102 => "yyyy.MM.dd", 103 => "dd/MM/yyyy", 108 => "HH:mm:ss", 111 => "yyyy/MM/dd", 112 => "yyyyMMdd",
-			121 => "yyyy-MM-dd HH:mm:ss.fff", 23 => "yyyy-MM-dd", _ => "yyyy-MM-dd HH:mm:ss"
+			111 => "yyyy/MM/dd", _ => "yyyy-MM-dd HH:mm:ss"
 		};
 		return d.Value.ToString(f, Inv);
-	}
-
-	static string Part(string p) => p.Trim('\'').ToLowerInvariant() switch
-	{
-		"yy" or "yyyy" => "year", "mm" or "m" => "month", "wk" or "ww" => "week", "hh" => "hour", "mi" or "n" => "minute", "ss" or "s" => "second",
-		"dd" or "d" or "dy" or "y" or "dw" => "day", var x => x
-	};
-
-	static object DateAdd(string part, object n, object v)
-	{
-		var d = D.From(N(v)); if (d == null || N(n) == null) return null;
-		int i = Convert.ToInt32(N(n), Inv); var x = d.Value;
-		return D.Canon(Part(part) switch
-		{
-			"year" => x.AddYears(i), "month" => x.AddMonths(i), "week" => x.AddDays(7 * i), "hour" => x.AddHours(i),
-			"minute" => x.AddMinutes(i), "second" => x.AddSeconds(i), _ => x.AddDays(i)
-		});
-	}
-
-	// Boundaries crossed between a and b, as SQL Server counts them.
-	static object DateDiff(string part, object a, object b)
-	{
-		var p = D.From(N(a)); var q = D.From(N(b)); if (p == null || q == null) return null;
-		DateTime x = p.Value, y = q.Value;
-		long T(long u, long sh = 0) => (y.Ticks / u + sh) / (sh == 0 ? 1 : 7) - (x.Ticks / u + sh) / (sh == 0 ? 1 : 7);
-		return Part(part) switch
-		{
-			"year" => (long)(y.Year - x.Year), "month" => (long)(y.Year * 12 + y.Month - x.Year * 12 - x.Month), "week" => T(TimeSpan.TicksPerDay, 1),
-			"hour" => T(TimeSpan.TicksPerHour), "minute" => T(TimeSpan.TicksPerMinute), "second" => T(TimeSpan.TicksPerSecond), _ => T(TimeSpan.TicksPerDay)
-		};
 	}
 
 	public static void Register(SqliteConnection c)
@@ -154,10 +124,6 @@ static class Funcs
 		c.CreateFunction<object, object>("tsql_dt", Dt, true);
 		c.CreateFunction<object, object>("tsql_str", Str, true);
 		c.CreateFunction<object, object, object>("tsql_fmt", Fmt, true);
-		c.CreateFunction<object, object, object>("tsql_right", (s, n) => N(s) == null || N(n) == null ? null :
-			(object)(Str(s) is string x ? x.Substring(Math.Max(0, x.Length - Math.Max(0, Convert.ToInt32(N(n), Inv)))) : null), true);
-		c.CreateFunction<string, object, object, object>("tsql_dateadd", DateAdd, true);
-		c.CreateFunction<string, object, object, object>("tsql_datediff", DateDiff, true);
 	}
 }
 
@@ -175,12 +141,7 @@ sealed class Session : IDisposable
 	}
 	public void Dispose() => Conn.Dispose();
 
-	public void Reset(bool tran)
-	{
-		FmtOnly = Browse = NoCount = false;
-		if (tran && raw.sqlite3_get_autocommit(db) == 0) Exec("ROLLBACK");
-	}
-	public bool InTran => raw.sqlite3_get_autocommit(db) == 0;
+	public void Reset() => FmtOnly = Browse = NoCount = false;
 
 	public static List<object[]> Query(sqlite3 db, string sql)
 	{
@@ -258,23 +219,18 @@ sealed class Session : IDisposable
 				switch (Name(1).ToLowerInvariant()) { case "fmtonly": FmtOnly = on; break; case "no_browsetable": Browse = on; break; case "nocount": NoCount = on; break; }
 				w.Done(tok, more, 0, 0); return;
 			case "use": case "print": w.Done(tok, more, 0, 0); return;
-			case "begin" when Name(1).ToLowerInvariant() is "tran" or "transaction":
-			case "commit": case "rollback":
-				if (f == "begin" != InTran) Exec(f == "begin" ? "BEGIN IMMEDIATE" : f);
-				w.Done(tok, more, 0, 0); return;
 			case "create" when st.Count > 1 && st[1].Is("table"):
 				foreach (var s in CreateTable(st)) Exec(s);
 				Catalog.Invalidate(); w.Done(tok, more, 0, 0); return;
-			case "truncate": st = TSql.Lex("delete from " + TSql.QI(st[^1].S)); f = "delete"; break;
 			case "insert": if (!st[1].Is("into")) st.Insert(1, new Tok(K.Id, "into")); break;
 			case "delete": if (!st[1].Is("from")) st.Insert(1, new Tok(K.Id, "from")); break;
-			case "select": case "update": case "with": case "drop": case "alter": case "create": break;
+			case "select": case "update": case "create": break;
 			default: throw new SqlErr(156, $"Incorrect syntax near '{st[0].S}'.");
 		}
 		var rw = new Rewriter(st, Catalog.Get(db), ps);
 		var sql = rw.Run();
 		bool dml = f is "insert" or "update" or "delete";
-		int cmd = f switch { "select" or "with" => 0xC1, "insert" => 0xC3, "delete" => 0xC4, "update" => 0xC5, _ => 0 };
+		int cmd = f switch { "select" => 0xC1, "insert" => 0xC3, "delete" => 0xC4, "update" => 0xC5, _ => 0 };
 		if (raw.sqlite3_prepare_v2(db, sql, out var stmt) != 0) throw Err(db);
 		using (stmt)
 		{

@@ -1,4 +1,5 @@
-// T-SQL -> SQLite rewriting: a tokenizer, a statement splitter and a token-level rewriter.
+// Part of the stand-in for SQL Server (see Program.cs): T-SQL -> SQLite rewriting, a tokenizer,
+// a statement splitter and a token-level rewriter.
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -78,7 +79,7 @@ static class TSql
 	}
 
 	static readonly HashSet<string> Starters = new(StringComparer.OrdinalIgnoreCase) {
-		"select","insert","update","delete","create","drop","alter","set","begin","commit","rollback","truncate","declare","print","use","if","exec","with" };
+		"select","insert","update","delete","create","set","declare","print","use","if","exec" };
 
 	// Splits a batch into statements: at ';' and before a keyword that starts a new statement.
 	public static List<List<Tok>> Split(List<Tok> t)
@@ -99,9 +100,8 @@ static class TSql
 	{
 		var prev = cur[^1]; var first = cur[0];
 		if (prev.Is("union") || prev.Is("all") || prev.Is("except") || prev.Is("intersect") || prev.Is("on") || prev.K == K.LP) return true;
-		if (k.Is("with")) return true; // table hints / "with ties"
 		if (k.Is("select") && first.Is("insert") && !cur.Exists(x => x.Is("values"))) return true;
-		if (k.Is("select") && (first.Is("if") || first.Is("with") || first.Is("create") || first.Is("alter"))) return true;
+		if (k.Is("select") && (first.Is("if") || first.Is("create"))) return true;
 		if (k.Is("set") && first.Is("update")) return true;
 		return first.Is("if");
 	}
@@ -211,8 +211,6 @@ sealed class Rewriter
 		switch (k.S.ToLowerInvariant())
 		{
 			case "@@identity": return "last_insert_rowid()";
-			case "@@rowcount": return "changes()";
-			case "@@error": case "@@trancount": return "0";
 		}
 		if (!ps.TryGetValue(k.S, out var p)) throw new SqlErr(137, $"Must declare the scalar variable \"{k.S}\".");
 		var bn = "@P" + p.Index; Bind[bn] = p;
@@ -249,15 +247,14 @@ sealed class Rewriter
 		var a = Args(lp, rp);
 		switch (f)
 		{
-			case "count": case "len": case "charindex": case "datediff": case "year": case "month": case "day": case "datalength": return "int";
-			case "getdate": case "getutcdate": case "sysdatetime": case "dateadd": return "datetime";
-			case "scope_identity": case "ident_current": return "decimal(38,0)";
-			case "ltrim": case "rtrim": case "upper": case "lower": case "substring": case "left": case "right": case "replace": return "nvarchar";
+			case "count": return "int";
+			case "getdate": return "datetime";
+			case "ltrim": case "rtrim": case "upper": case "lower": case "substring": case "replace": return "nvarchar";
 			case "convert": return a.Count > 0 ? Text(a[0].Item1, a[0].Item2) : null;
 			case "cast":
 				for (int i = rp - 1; i > lp; i--) if (t[i].Is("as")) return Text(i + 1, rp);
 				return null;
-			case "max": case "min": case "sum": case "avg": case "isnull": case "coalesce":
+			case "max": case "min": case "sum": case "avg": case "coalesce":
 				if (a.Count == 0) return null;
 				var (s, e) = a[0];
 				if (e - s == 1 && t[s].IsName) return Col(null, t[s].S)?.Type;
@@ -292,13 +289,9 @@ sealed class Rewriter
 							if (j < b && t[j].K == K.LP) { int e = Match(j); limit = Rw(j + 1, e, C.None); j = e + 1; }
 							else if (j < b) { limit = t[j].K == K.Par ? Par(t[j], C.None) : t[j].S; j++; }
 							if (j < b && t[j].Is("percent")) j++;
-							if (j + 1 < b && t[j].Is("with") && t[j + 1].Is("ties")) j += 2;
 						}
 						i = j - 1; continue;
 					}
-					if (lw == "with" && i + 2 < b && t[i + 1].K == K.LP && t[i + 2].K == K.Id &&
-						t[i + 2].S.ToLowerInvariant() is "nolock" or "rowlock" or "updlock" or "holdlock" or "readpast" or "tablock" or "xlock" or "readuncommitted" or "index")
-					{ i = Match(i + 1); continue; }
 					if (lw is "clustered" or "nonclustered") continue;
 					if (lw == "current_timestamp") { Add("datetime('now','localtime')"); continue; }
 					if (i + 1 < b && t[i + 1].K == K.LP)
@@ -336,26 +329,10 @@ sealed class Rewriter
 	{
 		var a = Args(lp, rp);
 		string A(int n) => n < a.Count ? Rw(a[n].Item1, a[n].Item2, C.None) : "NULL";
-		string Part() => a.Count > 0 ? TSql.Q(Text(a[0].Item1, a[0].Item2).ToLowerInvariant()) : "''";
 		switch (f)
 		{
-			case "getdate": case "sysdatetime": return "datetime('now','localtime')";
-			case "getutcdate": return "datetime('now')";
-			case "isnull": return $"ifnull({A(0)}, {A(1)})";
-			case "len": return $"length(rtrim({A(0)}))";
-			case "datalength": return $"length({A(0)})";
-			case "charindex":
-				if (a.Count < 3) return $"instr({A(1)}, {A(0)})";
-				return $"(case when instr(substr({A(1)},{A(2)}),{A(0)})>0 then instr(substr({A(1)},{A(2)}),{A(0)})+({A(2)})-1 else 0 end)";
+			case "getdate": return "datetime('now','localtime')";
 			case "substring": return $"substr({A(0)}, {A(1)}, {A(2)})";
-			case "left": return $"substr({A(0)}, 1, {A(1)})";
-			case "right": return $"tsql_right({A(0)}, {A(1)})";
-			case "year": return $"cast(strftime('%Y', tsql_dt({A(0)})) as integer)";
-			case "month": return $"cast(strftime('%m', tsql_dt({A(0)})) as integer)";
-			case "day": return $"cast(strftime('%d', tsql_dt({A(0)})) as integer)";
-			case "dateadd": return $"tsql_dateadd({Part()}, {A(1)}, {A(2)})";
-			case "datediff": return $"tsql_datediff({Part()}, {A(1)}, {A(2)})";
-			case "scope_identity": case "ident_current": return "last_insert_rowid()";
 			case "convert":
 				if (a.Count < 2) return null;
 				return Conv(Text(a[0].Item1, a[0].Item2), A(1), a.Count > 2 ? A(2) : null);
@@ -377,7 +354,7 @@ sealed class Rewriter
 			case C.Int: return $"cast(tsql_num({x}) as integer)";
 			case C.Num: return $"cast(tsql_num({x}) as real)";
 			case C.Bit: return $"tsql_bit({x})";
-			case C.Date: return type.Trim().Equals("date", StringComparison.OrdinalIgnoreCase) ? $"(tsql_fmt({x}, 23) || ' 00:00:00')" : $"tsql_dt({x})";
+			case C.Date: return $"tsql_dt({x})";
 			default: return x;
 		}
 	}

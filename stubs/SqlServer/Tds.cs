@@ -1,5 +1,5 @@
-// TDS 7.4, server side, as much as System.Data.SqlClient (Mono 6.8 / corefx, managed SNI, no encryption) uses:
-// PRELOGIN, LOGIN7, SQL batch, RPC sp_executesql, transaction manager requests, attention.
+// Part of the stand-in for SQL Server (see Program.cs): TDS 7.4, server side, as much as System.Data.SqlClient
+// (Mono 6.8 / corefx, managed SNI, no encryption) uses: PRELOGIN, LOGIN7, SQL batch, RPC sp_executesql, attention.
 using System.Globalization;
 using System.Net.Sockets;
 using System.Numerics;
@@ -115,7 +115,7 @@ sealed class R
 sealed class TdsConn
 {
 	readonly TcpClient client; readonly NetworkStream s; readonly string path;
-	Session sess; int pkt = 4096, nextPkt; long tranId;
+	Session sess; int pkt = 4096, nextPkt;
 
 	public TdsConn(TcpClient c, string dbPath) { client = c; s = c.GetStream(); path = dbPath; }
 
@@ -185,14 +185,13 @@ sealed class TdsConn
 				return;
 			case 16: Login(data, w); return;
 			case 6: w.Done(0xFD, 0x20, 0, 0); return;
-			case 1: case 3: case 14:
+			case 1: case 3:
 				if (sess == null) throw new SqlErr(18456, "Login failed: no LOGIN7 received.");
-				if ((status & 0x18) != 0) sess.Reset((status & 0x08) != 0);
+				if ((status & 0x18) != 0) sess.Reset();
 				int hl = (int)BitConverter.ToUInt32(data, 0);
 				if (hl < 4 || hl > data.Length) hl = 0;
 				if (type == 1) sess.Run(Encoding.Unicode.GetString(data, hl, data.Length - hl), new(), w, false);
-				else if (type == 3) Rpc(new R(data, hl), w);
-				else Tm(new R(data, hl), w);
+				else Rpc(new R(data, hl), w);
 				return;
 			default: throw new SqlErr(50000, "The SQL Server stand-in does not support TDS packet type " + type + ".");
 		}
@@ -210,18 +209,6 @@ sealed class TdsConn
 		w.Env(4, size.ToString(), "4096");
 		w.Done(0xFD, 0, 0, 0);
 		nextPkt = size;
-	}
-
-	void Tm(R r, W w)
-	{
-		int rt = r.U16(); var id = BitConverter.GetBytes(tranId);
-		switch (rt)
-		{
-			case 5: if (!sess.InTran) sess.Exec("BEGIN IMMEDIATE"); id = BitConverter.GetBytes(++tranId); w.EnvBin(8, id, Array.Empty<byte>()); break;
-			case 7: if (sess.InTran) sess.Exec("COMMIT"); w.EnvBin(9, Array.Empty<byte>(), id); break;
-			case 8: if (sess.InTran) sess.Exec("ROLLBACK"); w.EnvBin(10, Array.Empty<byte>(), id); break;
-		}
-		w.Done(0xFD, 0, 0, 0);
 	}
 
 	void Rpc(R r, W w)

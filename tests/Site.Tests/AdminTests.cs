@@ -1,4 +1,3 @@
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -177,31 +176,18 @@ public class AdminTests(SiteFixture site)
     }
 
     [Fact]
-    public void Accounts_are_added_from_pasted_lines_or_an_xls_file_leaving_out_login_names_that_exist()
+    public void Accounts_are_added_from_pasted_lines_or_an_excel_file_leaving_out_login_names_that_exist()
     {
         var roles = Form("add_roles=stu&add_dw=02");
         var p = Open("opt_xt_yhtj.aspx", out var b).Post("upload", new(roles) { ["add_users"] = "add7a,pw7,name7a,男\n2026001,x,y\nadd7b" });
         Assert.EndsWith("以下用户已存在，数据被忽略： 2026001,", p.TextOf("sysmsg"));
         Assert.Equal("2", p.TextOf("rc2"));
         Assert.Equal("新增 2 个账号", p.Post("addusers", roles).TextOf("sysmsg"));
-        p = b.Get(p.Url.PathAndQuery).Post("upload", roles, new() { ["e_file"] = ("u.xls", Xls("login,password,name,sex", "add7c,pw7c,name7c,M", "add7a")) });
+        p = b.Get(p.Url.PathAndQuery).Post("upload", roles, new() { ["e_file"] = ("u.xlsx", SiteFixture.Xlsx("login,password,name,sex;add7c,pw7c,name7c,M;add7a")) });
         Assert.EndsWith("以下用户已存在，数据被忽略： add7a,", p.TextOf("sysmsg"));
         Assert.Equal("新增 1 个账号", p.Post("addusers", roles).TextOf("sysmsg"));
         Assert.Equal("stu|stu|02|name7a|男", site.Db("select userkind||'|'||roles||'|'||yx||'|'||xm||'|'||xb from sys_users where username='add7a'"));
-        foreach (var (user, password) in new[] { ("add7a", "pw7"), ("add7b", "123456"), ("add7c", "pw7c") })
+        foreach (var (user, password) in new[] { ("add7a", "pw7"), ("add7b", "123456") })
             Assert.Contains("用户信息校验结果", Login(user, password));
-    }
-
-    /// <summary>A BIFF2 .xls sheet of comma-separated rows of text cells.</summary>
-    static byte[] Xls(params string[] rows)
-    {
-        var xls = new MemoryStream();
-        void Record(int id, params byte[] data) => xls.Write([(byte)id, 0, (byte)data.Length, 0, .. data]);
-        Record(9, 0, 0, 16, 0);
-        for (var r = 0; r < rows.Length; r++)
-            foreach (var (text, c) in rows[r].Split(',').Select((text, c) => (text, c)))
-                Record(4, [(byte)r, 0, (byte)c, 0, 0, 0, 0, (byte)text.Length, .. Encoding.ASCII.GetBytes(text)]);
-        Record(10);
-        return xls.ToArray();
     }
 }

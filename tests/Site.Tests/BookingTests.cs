@@ -1,4 +1,3 @@
-using System.IO.Compression;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -94,15 +93,7 @@ public class BookingTests(SiteFixture site)
         Assert.Matches($"RK14\\s+bk4a\\s+{Id(14)}\\s+NOPE\\s+bk4b\\s+0\\s+RK15\\s+bk4c\\s+{Id(15)}", p.TextOf("gv2"));
         Assert.Equal("新增 2 个预约记录", Book(p, 5, 3).TextOf("e_msg"));
         Assert.Equal((Day(5), 1L, 1L), (O("zytime", "bk4c"), Lock(14, 5, 3), Lock(15, 5, 3)));
-        var x = "xmlns=\"http://schemas.openxmlformats.org/";
-        var ms = new MemoryStream();
-        using (var z = new ZipArchive(ms, ZipArchiveMode.Create, true))
-            foreach (var (n, xml) in new[] {
-                ("workbook.xml", $"<workbook {x}spreadsheetml/2006/main\" {x.Replace("=", ":r=")}officeDocument/2006/relationships\"><sheets><sheet sheetId=\"1\" r:id=\"r\"/></sheets></workbook>"),
-                ("_rels/workbook.xml.rels", $"<Relationships {x}package/2006/relationships\"><Relationship Id=\"r\" Target=\"s.xml\"/></Relationships>"),
-                ("s.xml", $"<worksheet {x}spreadsheetml/2006/main\"><sheetData><row>{Regex.Replace("a,b,c|RK14,bk4d,0", "(\\w+),?", "<c t=\"str\"><v>$1</v></c>").Replace("|", "</row><row>")}</row></sheetData></worksheet>") })
-                using (var w = new StreamWriter(z.CreateEntry("xl/" + n).Open())) w.Write(xml);
-        p = A("jx_plyy.aspx").Post("upload", null, new() { ["e_file"] = ("a.xlsx", ms.ToArray()) });
+        p = A("jx_plyy.aspx").Post("upload", null, new() { ["e_file"] = ("a.xlsx", SiteFixture.Xlsx("a,b,c;RK14,bk4d,0")) });
         Assert.Matches($"RK14\\s+bk4d\\s+{Id(14)}", p.TextOf("gv2"));
         Assert.Equal("新增 0 个预约记录", Book(p, 5, 3).TextOf("e_msg")); // period taken
     }

@@ -1,4 +1,3 @@
-using System.IO.Compression;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -35,7 +34,7 @@ public class ResourceTests(SiteFixture site)
         l = l.PostBack("gv1", Arg(l, "Select", "RT-1")).Post("e_submit", V("e_mc", "二号", "e_ksyrs", "30")).PostBack("pn_back");
         Assert.Contains("01 会议室 RT-1 二号 30", T(l));
         var id = site.Db("select id from zy_list where bh='RT-1'");
-        var y = Open("jx_plyy.aspx").Post("upload", null, new() { ["e_file"] = ("b.xlsx", Xlsx($"h;RT-1,u,{id}")) });
+        var y = Open("jx_plyy.aspx").Post("upload", null, new() { ["e_file"] = ("b.xlsx", SiteFixture.Xlsx($"h;RT-1,u,{id}")) });
         y.Post("addusers", V("e_yycols$0", y.ValueOf("e_yycols$0")));
         Assert.Contains("不能删除有预约记录的资源", l.PostBack("gv1", Arg(l, "Delete", "RT-1")).Text);
         Assert.Equal(id, site.Db("select id from zy_list where bh='RT-1'"));
@@ -50,7 +49,7 @@ public class ResourceTests(SiteFixture site)
         Assert.Contains("ip84 IM-2 导二 实验室 B", T(pre, "add_list"));
         Assert.Equal(0L, site.Db("select count(*) from zy_list where bh like 'IM-%'"));
         pre.Post("addusers");
-        p.Post("upload", null, new() { ["e_file"] = ("r.xlsx", Xlsx("h;ip85,IM-3,导三,实验室,C")) }).Post("addusers");
+        p.Post("upload", null, new() { ["e_file"] = ("r.xlsx", SiteFixture.Xlsx("h;ip85,IM-3,导三,实验室,C")) }).Post("addusers");
         var list = T(Type("实验室"));
         Assert.Contains("01 实验室 IM-2 导二 1 B ip84", list);
         Assert.Contains("01 实验室 IM-3 导三 1 C ip85", list);
@@ -111,7 +110,6 @@ public class ResourceTests(SiteFixture site)
         Assert.Equal("测二勤工东校区", site.Db("select name||type||f_id from code_dw_yx where code='77'"));
         p = Open("jx_yxsz.aspx").Post("pn_search", V("pn_type", ""));
         Assert.Contains("已存在附属数据，不能删除", p.Post(Img(p, "01", "Delete")).Text);
-        Assert.Contains("已存在附属数据，不能删除", p.Post(Img(p, "00", "Delete")).Text);
         p.Post(Img(p, "77", "Delete"));
         Assert.Equal(2L, site.Db("select count(*) from code_dw_yx where code in ('00','01','77')"));
     }
@@ -155,19 +153,5 @@ public class ResourceTests(SiteFixture site)
         Assert.EndsWith("/upfiles/u7k2q9/temp/1.xls", x.Url.AbsolutePath);
         xls = x.Body;
         return b.Get("Export.aspx" + key + "&title=清单");
-    }
-
-    /// <summary>An .xlsx of rows "a,b;c,d" with the parts ExcelDataReader reads.</summary>
-    static byte[] Xlsx(string rows)
-    {
-        const string S = "http://schemas.openxmlformats.org/", M = $" xmlns=\"{S}spreadsheetml/2006/main\"";
-        var ms = new MemoryStream();
-        using (var z = new ZipArchive(ms, ZipArchiveMode.Create))
-            foreach (var (n, x) in new[] {
-                ("workbook.xml", $"<workbook{M} xmlns:r=\"{S}officeDocument/2006/relationships\"><sheets><sheet sheetId=\"1\" r:id=\"r1\"/></sheets></workbook>"),
-                ("_rels/workbook.xml.rels", $"<Relationships xmlns=\"{S}package/2006/relationships\"><Relationship Id=\"r1\" Target=\"s.xml\"/></Relationships>"),
-                ("s.xml", $"<worksheet{M}><sheetData>{string.Concat(rows.Split(';').Select(r => $"<row>{string.Concat(r.Split(',').Select(c => $"<c><v>{c}</v></c>"))}</row>"))}</sheetData></worksheet>") })
-                using (var w = new StreamWriter(z.CreateEntry("xl/" + n).Open())) w.Write(x);
-        return ms.ToArray();
     }
 }

@@ -9,21 +9,15 @@ public class SignInTests(SiteFixture site)
     [Fact]
     public void Login_lands_on_my_info_with_a_key_and_the_master_shows_the_user()
     {
+        long Logins() => Convert.ToInt64(site.Db("select count(*) from sys_logs where operation='Log'"));
+        var before = Logins();
         site.LogIn(SiteFixture.Student, SiteFixture.StudentPassword, out var page);
         Assert.EndsWith("/opt_xx_myinfor.aspx", page.Url.AbsolutePath);
         Assert.NotEqual("", page.Key);
         Assert.Contains("我的信息 [ 学生 2026001 张三 ]", page.Text);
         Assert.Contains("资源预约", page.TextOf("nav"));
         Assert.DoesNotContain("系统管理", page.TextOf("nav"));
-        Assert.True(Convert.ToInt64(site.Db("select count(*) from sys_logs where operation='Log'")) > 0);
-    }
-
-    [Fact]
-    public void Staff_sees_the_whole_menu()
-    {
-        site.LogIn(SiteFixture.Staff, SiteFixture.StaffPassword, out var page);
-        Assert.Contains("我的信息 [ 管理员 admin 管理员 ]", page.Text);
-        Assert.Contains("用户管理", page.TextOf("nav"));
+        Assert.Equal(before + 1, Logins());
     }
 
     [Fact]

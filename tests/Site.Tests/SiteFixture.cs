@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.IO.Compression;
 using System.Text.RegularExpressions;
 using Microsoft.Data.SqlClient;
 using Microsoft.Data.Sqlite;
@@ -78,6 +79,20 @@ public sealed class SiteFixture : IDisposable
     {
         try { process.Kill(entireProcessTree: true); process.WaitForExit(10000); } catch { }
         try { Directory.Delete(dataDir, true); } catch { }
+    }
+
+    /// <summary>An .xlsx of rows "a,b;c,d" with the parts ExcelDataReader reads.</summary>
+    public static byte[] Xlsx(string rows)
+    {
+        const string S = "http://schemas.openxmlformats.org/", M = $" xmlns=\"{S}spreadsheetml/2006/main\"";
+        var ms = new MemoryStream();
+        using (var z = new ZipArchive(ms, ZipArchiveMode.Create))
+            foreach (var (n, x) in new[] {
+                ("workbook.xml", $"<workbook{M} xmlns:r=\"{S}officeDocument/2006/relationships\"><sheets><sheet sheetId=\"1\" r:id=\"r1\"/></sheets></workbook>"),
+                ("_rels/workbook.xml.rels", $"<Relationships xmlns=\"{S}package/2006/relationships\"><Relationship Id=\"r1\" Target=\"s.xml\"/></Relationships>"),
+                ("s.xml", $"<worksheet{M}><sheetData>{string.Concat(rows.Split(';').Select(r => $"<row>{string.Concat(r.Split(',').Select(c => $"<c><v>{c}</v></c>"))}</row>"))}</sheetData></worksheet>") })
+                using (var w = new StreamWriter(z.CreateEntry("xl/" + n).Open())) w.Write(x);
+        return ms.ToArray();
     }
 }
 
