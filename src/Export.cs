@@ -46,7 +46,7 @@ public partial class Export : System.Web.UI.Page
 
             string xlstempfile = Server.MapPath("~/templates/template.xls");
             string webpath = "~/upfiles/" + Config.RandUpFolder + "/temp/" + MySession.UserID + ".xls";
-            string tmpfile = Server.MapPath(webpath).ToLower();
+            string tmpfile = Server.MapPath(webpath);
 
             if (File.Exists(xlstempfile) && xlstempfile.Contains(".xls"))
             {
