@@ -44,7 +44,11 @@ public class Userinf_Com : Userinf
     /// </summary>
     public string picurl
     {
-        get { return picfilename == "" ? "" : "upfiles/" + Config.RandUpFolder + "/" + app_userpic.PicFolder + "/" + picfilename; }
+        get
+        {
+            string f = picfilename;
+            return f == "" ? "" : "upfiles/" + Config.RandUpFolder + "/" + app_userpic.PicFolder + "/" + f;
+        }
     }
 
     /// <summary>
