@@ -79,7 +79,7 @@ static class TSql
 	}
 
 	static readonly HashSet<string> Starters = new(StringComparer.OrdinalIgnoreCase) {
-		"select","insert","update","delete","create","set","declare","print","use","if","exec" };
+		"select","insert","update","delete","create","set","print","use" };
 
 	// Splits a batch into statements: at ';' and before a keyword that starts a new statement.
 	public static List<List<Tok>> Split(List<Tok> t)
@@ -101,9 +101,8 @@ static class TSql
 		var prev = cur[^1]; var first = cur[0];
 		if (prev.Is("union") || prev.Is("all") || prev.Is("except") || prev.Is("intersect") || prev.Is("on") || prev.K == K.LP) return true;
 		if (k.Is("select") && first.Is("insert") && !cur.Exists(x => x.Is("values"))) return true;
-		if (k.Is("select") && (first.Is("if") || first.Is("create"))) return true;
-		if (k.Is("set") && first.Is("update")) return true;
-		return first.Is("if");
+		if (k.Is("select") && first.Is("create")) return true;
+		return k.Is("set") && first.Is("update");
 	}
 
 	public static string Q(string s) => "'" + s.Replace("'", "''") + "'";
@@ -208,10 +207,7 @@ sealed class Rewriter
 
 	string Par(Tok k, C c)
 	{
-		switch (k.S.ToLowerInvariant())
-		{
-			case "@@identity": return "last_insert_rowid()";
-		}
+		if (k.S.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) return "last_insert_rowid()";
 		if (!ps.TryGetValue(k.S, out var p)) throw new SqlErr(137, $"Must declare the scalar variable \"{k.S}\".");
 		var bn = "@P" + p.Index; Bind[bn] = p;
 		if (p.C != C.Text) return bn;
