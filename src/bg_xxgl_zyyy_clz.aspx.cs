@@ -143,7 +143,7 @@ public class opt_xx_newzyyy : System.Web.UI.Page
         rightdiv_time.Visible = false;
         rightdiv_room.Visible = true;
         right_list.Visible = false;
-        pn_msg.Text = "预约时间：" + thetime.Value;
+        pn_msg.Text = "预约时间：" + HttpUtility.HtmlEncode(thetime.Value);
         sb = new System.Text.StringBuilder();
         foreach (ListItem li in pn_gldw.Items)
         {
@@ -152,7 +152,7 @@ public class opt_xx_newzyyy : System.Web.UI.Page
                 continue;
             }
             sb.AppendLine("<dl>");
-            sb.AppendLine(@"<dt><a href=""?key=" + key + "&date=" + pn_yydate.SelectedValue + "&gldw=" + li.Value + @""" ><img src=""images\room.png"" width=""100px"" height=""100px"" alt=""场所"" /><span>" + li.Text + @"</span></a></dt>");
+            sb.AppendLine(@"<dt><a href=""?key=" + key + "&date=" + pn_yydate.SelectedValue + "&gldw=" + li.Value + @""" ><img src=""images\room.png"" width=""100px"" height=""100px"" alt=""场所"" /><span>" + HttpUtility.HtmlEncode(li.Text) + @"</span></a></dt>");
             sb.AppendLine("</dl>");
         }
         sb.AppendLine(@"<div class=""clear""></div>");
@@ -165,7 +165,7 @@ public class opt_xx_newzyyy : System.Web.UI.Page
     {
         rightdiv_time.Visible = false;
         rightdiv_room.Visible = false;
-        pn_msg.Text = "预约时间：" + thetime.Value + "&nbsp;&nbsp;预约场所：" + pn_gldw.SelectedItem.Text;
+        pn_msg.Text = "预约时间：" + HttpUtility.HtmlEncode(thetime.Value) + "&nbsp;&nbsp;预约场所：" + HttpUtility.HtmlEncode(pn_gldw.SelectedItem.Text);
         dc.Scl(@"select ");
         if (Request.QueryString["zid"] != null)
         {

@@ -134,7 +134,7 @@ public partial class opt_jx_plyy : System.Web.UI.Page
         string cols = cs.Get_ChecklistValues(e_yycols);
         foreach (GridViewRow r in gv2.Rows)
         {
-            uname = r.Cells[1].Text.Replace("&nbsp;", "").Trim();
+            uname = Server.HtmlDecode(r.Cells[1].Text.Replace("&nbsp;", "")).Trim();
             int.TryParse(r.Cells[2].Text.Replace("&nbsp;", "").Trim(), out zyid);
             if (uname != "" && zyid != 0)
             {

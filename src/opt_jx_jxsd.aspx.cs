@@ -83,13 +83,13 @@ public partial class opt_jx_jxsd : System.Web.UI.Page {
 
     protected void e_submit_Click(object sender, EventArgs e){
         if (!check) return;
-        if (e_iskkxq.Checked) dc.Exc("update [code_xq] set iskkxq='" + false + "'");
         string sql = "update [code_xq] set code='" + SqlEsc(cs.GetValue(e_xqdm))
             + "', name='" + SqlEsc(cs.GetValue(e_xqmc)) + "', iskkxq='" + SqlEsc(cs.GetValue(e_iskkxq))
             + "', weeks='" + SqlEsc(cs.GetValue(e_weeks))
             + "', xqstr='" + SqlEsc(cs.GetValue(e_xksj_str)) + "', xqend='" + SqlEsc(cs.GetValue(e_xksj_end))
             + "' where code='" + SqlEsc(he_xqdm.Value) + "'";
         if (dc.Exc(sql) > 0) {
+            if (e_iskkxq.Checked) dc.Exc("update [code_xq] set iskkxq='" + false + "' where code<>@code", new System.Data.SqlClient.SqlParameter("@code", cs.GetValue(e_xqdm)));
             e_msg.Text = "编辑成功";
             sl.Save("Edit", "编辑学期成功" + cs.GetValue(e_xqdm));
         } else {

@@ -123,11 +123,11 @@ public partial class opt_jx_zydr : System.Web.UI.Page
 
         foreach (GridViewRow z in gv2.Rows)
         {
-            ip = z.Cells[0].Text.Replace("&nbsp;", "").Trim();
-            bh = z.Cells[1].Text.Replace("&nbsp;", "").Trim();
-            mc = z.Cells[2].Text.Replace("&nbsp;", "").Trim();
-            lx = z.Cells[3].Text.Replace("&nbsp;", "").Trim();
-            szd = z.Cells[4].Text.Replace("&nbsp;", "").Trim();
+            ip = Server.HtmlDecode(z.Cells[0].Text.Replace("&nbsp;", "")).Trim();
+            bh = Server.HtmlDecode(z.Cells[1].Text.Replace("&nbsp;", "")).Trim();
+            mc = Server.HtmlDecode(z.Cells[2].Text.Replace("&nbsp;", "")).Trim();
+            lx = Server.HtmlDecode(z.Cells[3].Text.Replace("&nbsp;", "")).Trim();
+            szd = Server.HtmlDecode(z.Cells[4].Text.Replace("&nbsp;", "")).Trim();
 
             if (bh != "" && ip != "")
             {

@@ -85,7 +85,7 @@ public partial class opt_xt_gngl : System.Web.UI.Page
         if (gv1.SelectedIndex > 0)
             gv1.SelectedIndex = gv1.SelectedIndex - 1;
         else
-            pn_pre.Enabled = false;
+        { pn_pre.Enabled = false; return; }
         try {
             editsort((int)gv1.DataKeys[gv1.SelectedIndex].Value);
         }
@@ -98,7 +98,7 @@ public partial class opt_xt_gngl : System.Web.UI.Page
         if (gv1.SelectedIndex < (gv1.Rows.Count-1))
             gv1.SelectedIndex = gv1.SelectedIndex + 1;
         else
-            pn_next.Enabled = false;
+        { pn_next.Enabled = false; return; }
         try {
             editsort((int)gv1.DataKeys[gv1.SelectedIndex].Value);
         }

@@ -9,6 +9,7 @@ public partial class opt_xt_qxgl : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (false == MySession.CheckKey()) return;
         ds1.ConnectionString = Config.Constr;
         ControlSetting cs = new ControlSetting();
         cs.SetDropList(pn_roles, "select code,name from code_role order by taxis");
@@ -56,7 +57,7 @@ public partial class opt_xt_qxgl : System.Web.UI.Page
                     case "move":
                         counter += dc.Exc("update [sys_sorts] set roles=replace(roles,', "
                               + role + "','') where id='"
-                              + Quote(sortid) + "' and (roles like ', %"
+                              + Quote(sortid) + "' and (roles like '%, "
                               + role + "%')");
                         break;
                 }

@@ -134,22 +134,24 @@ public partial class opt_xt_yhgl : System.Web.UI.Page
         us.subyx = e_ssdw.SelectedValue;
         us.roles = e_role.SelectedValue;
         if (us.Update())
+        {
             msg_reg.Text = "修改信息成功";
+            if (e_yhbh.Text != "")
+                dc.Exc(@"update[sys_users] set bh = '" + e_yhbh.Text.Replace("'", "''") + "' where id='" + us.userid + "'");
+        }
         else
             msg_reg.Text = "修改信息失败，该登录名已被他人占用，请重新设定";
-
-        if (e_yhbh.Text != "")
-            dc.Exc(@"update[sys_users] set bh = '" + e_yhbh.Text.Replace("'", "''") + "' where id='" + us.userid + "'");
     }
 
     protected void gv1_RowDeleting(object sender, GridViewDeleteEventArgs e)
     {
+        if (!check) return;
         e.Cancel = true;
 
         if (us.GetinfByID(Convert.ToInt32(gv1.DataKeys[e.RowIndex].Value)))
         {
             if (!us.Delete())
-            { return; }
+            { msg_panel.Text = "删除指定用户失败，请重试"; return; }
 
             msg_panel.Text = "删除指定用户成功";
             gv1.DataBind();

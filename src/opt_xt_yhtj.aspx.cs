@@ -81,7 +81,7 @@ public partial class opt_xt_yhtj : System.Web.UI.Page {
             SqlCommand cmd = new SqlCommand();
             cmd.Connection = sqlcon;
             foreach (GridViewRow gr in gv2.Rows) {
-                string username = gr.Cells[0].Text.Replace("&nbsp;", "").Trim();
+                string username = Server.HtmlDecode(gr.Cells[0].Text.Replace("&nbsp;", "")).Trim();
                 if (username == "") {
                     gr.Visible = false;
                     cvs++;
@@ -132,17 +132,17 @@ public partial class opt_xt_yhtj : System.Web.UI.Page {
         DataTable dt = new DataTable();
         da.Fill(dt);
         foreach (GridViewRow gr in gv2.Rows) {
-            username = gr.Cells[0].Text.Replace("&nbsp;", "").Trim();
+            username = Server.HtmlDecode(gr.Cells[0].Text.Replace("&nbsp;", "")).Trim();
             if (gr.Visible && username != "") {
                 nid++;
-                userpw = gr.Cells[1].Text.Trim();
+                userpw = Server.HtmlDecode(gr.Cells[1].Text).Trim();
                 if (userpw == "" || userpw.Contains("&nbsp;") || userpw.Contains("(") || userpw.Contains("（") || userpw.Contains("-") ) {
                     userpw = pwstr;
                 } else {
                     userpw = md5.get_MD5Str(userpw.ToLower());
                 }
-                xm = gr.Cells[2].Text.Replace("&nbsp;", "").Trim();
-                xb = gr.Cells[3].Text.Replace("&nbsp;", "").Trim();
+                xm = Server.HtmlDecode(gr.Cells[2].Text.Replace("&nbsp;", "")).Trim();
+                xb = Server.HtmlDecode(gr.Cells[3].Text.Replace("&nbsp;", "")).Trim();
                 object[] odt = {nid, username, userpw, "", true, yx, roles, subyx, bh, username, xm, xb};
                 dt.Rows.Add(odt);
             }

@@ -86,6 +86,7 @@ public partial class opt_xxfb : System.Web.UI.Page {
         saveinf();
     }
     protected void fileclear_Click(object sender, EventArgs e) {
+        if (!check) return;
         FileExc fe = new FileExc();
         fe.DeleteFile(e_annexfile.Value);
         e_annexfile.Value = "";
@@ -119,6 +120,10 @@ public partial class opt_xxfb : System.Web.UI.Page {
             e_annexinf.Text = fe.FileListStr(e_annexfile.Value);
             sm_save.Text = "保存提交";
         } else {
+            e_title.Text = "";
+            e_contents.Text = "";
+            e_annexfile.Value = "";
+            e_annexinf.Text = "";
             sm_save.Text = "新增信息";
         }
     }

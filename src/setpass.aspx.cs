@@ -90,6 +90,13 @@ public partial class SetPass : System.Web.UI.Page
             return;
         }
         SystemLogs log = new SystemLogs();
+        int imax = Config.MaxErrTimes;
+        if (MySession.ErrTimes >= imax)
+        {
+            MySession.ErrAdd();
+            msg_setpass.Text = "因出错超过" + imax + "次，您的机器已被禁用，重启后将自动解禁";
+            return;
+        }
         if (MySession.Key == key.Value && Session["tmpuid"] != null)
         {
             try
@@ -116,6 +123,7 @@ public partial class SetPass : System.Web.UI.Page
             }
             catch
             {
+                msg_setpass.Text = "重设密码失败，请重试";
             }
         }
         else

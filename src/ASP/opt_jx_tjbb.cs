@@ -63,6 +63,7 @@ namespace ASP {
         }
         
         protected void sc_def_Click(object sender, EventArgs e) {
+            if (!check) return;
             def();
         }
         
@@ -84,6 +85,7 @@ namespace ASP {
         }
         
         protected void sc_stat_Click(object sender, EventArgs e) {
+            if (!check) return;
             ds1.SelectCommand = "SELECT CONVERT(varchar(10), time, 111) AS [日期], COUNT(*) AS [登录人数] FROM [sys_logs] WHERE ((operation = 'Log') or (operation = 'Sso')) GROUP BY CONVERT(varchar(10), time, 111) ORDER BY [日期] desc";
             cs.SetGridView(gv1, ds1, "日期", 4);
             gv1.AllowPaging = false;

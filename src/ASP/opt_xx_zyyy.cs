@@ -104,6 +104,10 @@ namespace ASP {
                 if (Request.QueryString["zid"] != null) ShowEdit(Request.QueryString["zid"]);
             }
             ds1.ConnectionString = Config.Constr;
+            if (IsPostBack && !gv1.Columns[0].Visible && Request.Form["__EVENTTARGET"] == gv1.UniqueID) {
+                Pn_Showmyorder_Click(sender, e);
+                return;
+            }
             ds1.SelectCommand = "select top 15 li.id as [编号], li.mc as [名称], li.type as [类型],  lo.col1 as [上午], lo.col2 as [下午], lo.col3 as [晚上] from [zy_list] li left join [zy_lock] as lo on lo.zyid=li.id and lo.zytime='"
                 + SqlText(pn_yydate.SelectedValue) + "' where li.isopen='"
                 + true + "' and li.gldw='"

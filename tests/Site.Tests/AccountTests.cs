@@ -45,6 +45,7 @@ public class AccountTests(SiteFixture site)
         Assert.Contains("安全邮箱与预存的不一致", p.TextOf("msg_setpass"));
         for (var i = 3; i < 5; i++) Verify(b, "nobody", "x", "x");
         Assert.Contains("因出错超过5次", Verify(b, "2026001", "张三", id).TextOf("msg_getback"));
+        Assert.Contains("因出错超过5次", p.Post("Setpass", new() { ["newpass"] = "x", ["newpass2"] = "x", ["mailname"] = "zhangsan" }).TextOf("msg_setpass"));
         Assert.Equal("e10adc3949ba59abbe56e057f20f883e", site.Db("select password from sys_users where username='2026001'"));
     }
 

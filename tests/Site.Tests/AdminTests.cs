@@ -47,6 +47,8 @@ public class AdminTests(SiteFixture site)
         edit["e_title"] = "notice7b";
         Assert.Equal("编辑信息成功，请返回", p.Post("sm_save", edit, noFile).TextOf("msg_postinf"));
         Assert.Equal("成功删除附件", p.Post("fileclear", edit, noFile).TextOf("msg_fileup"));
+        var blank = p.Post("Back").Post("Insert");
+        Assert.Equal(("", ""), (blank.Fields()[blank.Name("e_title")], blank.TextOf("e_annexinf")));
         p = p.Post("Back").Post("pn_sch", search).PostBack("gv", "Delete$0");
         Assert.Equal("成功删除信息到回收站", p.TextOf("msg_panel"));
         Assert.Equal("00XX|", site.Db("select sort||'|'||annex from posts where title='notice7b'"));

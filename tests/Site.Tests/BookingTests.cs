@@ -57,16 +57,23 @@ public class BookingTests(SiteFixture site)
         p = List();
         Assert.Matches($"id=\"r{Id(11)}col1\"[^>]*disabled", p.Html);
         Assert.Contains("机RK11  " + Day(2), p.PostBack("pn_showmyorder").TextOf("gv1"));
+        site.Exec(string.Concat(Enumerable.Range(1, 20).Select(i => $"insert into [zy_orders] (zyid, username, zytime) values ({Id(11)}, 'bk1', '2020-01-{i:00}');")));
+        Assert.Contains("2020-01-01", p.PostBack("pn_showmyorder").PostBack("gv1", "Page$2").TextOf("gv1"));
     }
 
     [Fact]
     public void The_walk_books_day_place_device_periods()
     {
         Staff("BK2", 12);
+        site.Exec("update [zy_dw] set name=N'馆<2>' where code='BK2'");
         var s = Student("bk2", out var sk);
         var p = s.Get("bg_xxgl_zyyy_clz.aspx?key=" + sk);
         foreach (var step in new[] { "date=" + Day(1), "gldw=BK2", "zid=" + Id(12) })
+        {
+            if (step == "gldw=BK2") Assert.Contains("[BK2] 馆<2>", p.TextOf("selroom"));
             p = s.Get("bg_xxgl_zyyy_clz.aspx" + Link(p, step));
+        }
+        Assert.EndsWith("预约场所：[BK2] 馆<2>", p.TextOf("pn_msg"));
         Assert.Equal("请选择预约时段", p.Post("e_submit").TextOf("e_msg"));
         Assert.Contains("成功保存信息", p.Post("e_submit", new() { ["e_yycols$7"] = "8" }).TextOf("e_msg"));
         Assert.Equal(1L, Lock(12, 1, 8));
