@@ -135,11 +135,11 @@ public partial class opt_xt_yhtj : System.Web.UI.Page {
             username = Server.HtmlDecode(gr.Cells[0].Text.Replace("&nbsp;", "")).Trim();
             if (gr.Visible && username != "") {
                 nid++;
-                userpw = Server.HtmlDecode(gr.Cells[1].Text).Trim();
+                userpw = gr.Cells[1].Text.Trim();
                 if (userpw == "" || userpw.Contains("&nbsp;") || userpw.Contains("(") || userpw.Contains("（") || userpw.Contains("-") ) {
                     userpw = pwstr;
                 } else {
-                    userpw = md5.get_MD5Str(userpw.ToLower());
+                    userpw = md5.get_MD5Str(Server.HtmlDecode(userpw).ToLower());
                 }
                 xm = Server.HtmlDecode(gr.Cells[2].Text.Replace("&nbsp;", "")).Trim();
                 xb = Server.HtmlDecode(gr.Cells[3].Text.Replace("&nbsp;", "")).Trim();
