@@ -308,16 +308,16 @@ public class opt_xx_newzyyy : System.Web.UI.Page
         }
         app_order ao = new app_order();
         string oe = "";
-        if (!ao.CheckOneOder(MySession.UserName, pn_yydate.SelectedValue, ref oe))
+        if (!ao.CheckOneOrder(MySession.UserName, pn_yydate.SelectedValue, ref oe))
         {
             e_msg.Text = oe;
             return;
         }
         int yycode = 0;
-        if (ao.SaveOneOder(MySession.UserName, pn_yydate.SelectedValue, zyid, cols, ref yycode))
+        if (ao.SaveOneOrder(MySession.UserName, pn_yydate.SelectedValue, zyid, cols, ref yycode))
         {
             MyFuncs m = new MyFuncs();
-            e_msg.Text = "成功保存信息" + m.Aert(@"预约成功，请记录预约码：" + yycode.ToString());
+            e_msg.Text = "成功保存信息" + m.Alert(@"预约成功，请记录预约码：" + yycode.ToString());
             e_yycode.Text = yycode.ToString() + " (用于签到，请记录)";
             sl.Save("Suc", cs.GetValue(e_bh) + ", " + cs.GetValue(e_mc));
         }

@@ -138,7 +138,7 @@ public partial class opt_jx_plyy : System.Web.UI.Page
             int.TryParse(r.Cells[2].Text.Replace("&nbsp;", "").Trim(), out zyid);
             if (uname != "" && zyid != 0)
             {
-                if (yy.SaveOneOder(uname, date1, zyid, cols, au))
+                if (yy.SaveOneOrder(uname, date1, zyid, cols, au))
                     x++;
             }
         }

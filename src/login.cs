@@ -50,7 +50,7 @@ public partial class login : System.Web.UI.Page
             if (!string.IsNullOrEmpty(s))
             {
                 MyFuncs fun = new MyFuncs();
-                msg_logon.Text = fun.Aert("用户信息校验结果：\\n" + s + "\\n" + "必须完善相关信息后才能正常使用系统功能" +"\\n"+ "请在[我的应用/个人信息]相关模块中完善后重新登录系统");
+                msg_logon.Text = fun.Alert("用户信息校验结果：\\n" + s + "\\n" + "必须完善相关信息后才能正常使用系统功能" +"\\n"+ "请在[我的应用/个人信息]相关模块中完善后重新登录系统");
                 msg_logon.Text += "<script language=\"javascript\" type=\"text/javascript\">window.location.href=\"default.aspx\";</script>";
                 return;
             }

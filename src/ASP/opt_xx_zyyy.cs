@@ -224,14 +224,14 @@ namespace ASP {
             }
             app_order order = new app_order();
             string error = "";
-            if (!order.CheckOneOder(MySession.UserName, pn_yydate.SelectedValue, ref error)) {
+            if (!order.CheckOneOrder(MySession.UserName, pn_yydate.SelectedValue, ref error)) {
                 e_msg.Text = error;
                 return;
             }
             int code = 0;
-            if (order.SaveOneOder(MySession.UserName, pn_yydate.SelectedValue, id, cols, ref code)) {
+            if (order.SaveOneOrder(MySession.UserName, pn_yydate.SelectedValue, id, cols, ref code)) {
                 MyFuncs funcs = new MyFuncs();
-                e_msg.Text = "成功保存信息" + funcs.Aert("预约成功，请记录预约码：\n" + code.ToString());
+                e_msg.Text = "成功保存信息" + funcs.Alert("预约成功，请记录预约码：\n" + code.ToString());
                 e_yycode.Text = code.ToString() + " (用于签到，请记录)";
                 sl.Save("Suc", cs.GetValue(e_bh) + ", " + cs.GetValue(e_mc));
                 return;

@@ -10,7 +10,7 @@ public class MyFuncs
     /// <summary>
     /// 弹出提示框的脚本
     /// </summary>
-    public string Aert(string msg)
+    public string Alert(string msg)
     {
         return "<script type=\"text/javascript\">alert('" + HttpUtility.JavaScriptStringEncode(msg).Replace("\\\\n", "\\n") + "');</script>";
     }

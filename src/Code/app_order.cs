@@ -86,7 +86,7 @@ public class app_order
     /// <summary>
     /// 检查用户能否在该日预约：日期须在今天及以后，每人每天限一次
     /// </summary>
-    public bool CheckOneOder(string username, string date, ref string error)
+    public bool CheckOneOrder(string username, string date, ref string error)
     {
         DateTime d;
         if (!DateTime.TryParse(date, out d) || d < DateTime.Today)
@@ -105,16 +105,16 @@ public class app_order
     /// <summary>
     /// 保存预约并生成预约码
     /// </summary>
-    public bool SaveOneOder(string username, string date, int zyid, string cols, ref int code)
+    public bool SaveOneOrder(string username, string date, int zyid, string cols, ref int code)
     {
         code = new Random().Next(100000, 1000000);
-        return SaveOneOder(username, date, zyid, cols, code);
+        return SaveOneOrder(username, date, zyid, cols, code);
     }
 
     /// <summary>
     /// 以指定预约码保存预约并占用时段；时段已被占用或资源不存在时返回 false
     /// </summary>
-    public bool SaveOneOder(string username, string date, int zyid, string cols, int code)
+    public bool SaveOneOrder(string username, string date, int zyid, string cols, int code)
     {
         List<int> ps = Periods(cols);
         object autosh = dc.Scl("select d.isautosh from [zy_list] l join [zy_dw] d on d.code=l.gldw where l.id=@id", new SqlParameter("@id", zyid));
