@@ -10,7 +10,7 @@
         </asp:DropDownList>
         <asp:LinkButton ID="add" runat="server" OnClick="add_Click">新增资源</asp:LinkButton>
         <asp:LinkButton ID="pn_import" runat="server" OnClick="pn_import_Click">批量导入</asp:LinkButton>
-        <asp:LinkButton ID="pn_pn_export" runat="server" OnClick="pn_pn_export_Click">导出</asp:LinkButton>
+        <asp:LinkButton ID="pn_export" runat="server" OnClick="pn_export_Click">导出</asp:LinkButton>
         <asp:Label ID="msg_panel" runat="server" CssClass="msgstr"></asp:Label>
 
         <asp:GridView ID="gv1" runat="server" DataSourceID="ds1" CellPadding="4" 

@@ -154,7 +154,7 @@ public partial class opt_jx_zygl : System.Web.UI.Page
         Response.Redirect("opt_jx_zydr.aspx?key=" + MySession.Key);
     }
     
-    protected void pn_pn_export_Click(object sender, EventArgs e)
+    protected void pn_export_Click(object sender, EventArgs e)
     {
         if (false == check) return;
         Session["tmpsql"] = ds1.SelectCommand;

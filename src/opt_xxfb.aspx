@@ -17,7 +17,7 @@
 
         <asp:GridView ID="gv" runat="server" AutoGenerateColumns="True" AllowPaging="True" 
             CellPadding="4" DataSourceID="ds2" 
-            OnRowEditing="gv1_RowEditing" OnRowDeleting="gv1_RowDeleting" OnDataBound="gv_DataBound">
+            OnRowEditing="gv_RowEditing" OnRowDeleting="gv_RowDeleting" OnDataBound="gv_DataBound">
             <Columns>
                 <asp:CommandField ButtonType="Link" ShowEditButton="True" EditText="编辑" 
                     ShowDeleteButton="True" DeleteText="删除" />
@@ -30,7 +30,7 @@
         </div>
     </div>
 
-    <div id="right_eidt" runat="server" visible="false">
+    <div id="right_edit" runat="server" visible="false">
         <asp:HiddenField ID="e_id" runat="server" />
         <asp:HiddenField ID="e_annexfile" runat="server" />
         <fieldset>

@@ -57,12 +57,12 @@ public partial class opt_xxfb : System.Web.UI.Page {
         } else ds2.FilterExpression = "[标题] like '%" + keyword.Text.Trim().Replace("'", "''") + "%'";
         gv.DataBind();
     }
-    protected void gv1_RowEditing(object sender, GridViewEditEventArgs e) {
+    protected void gv_RowEditing(object sender, GridViewEditEventArgs e) {
         e.Cancel = true;
         gv.SelectedIndex = e.NewEditIndex;
         SetEditDiv(gv.DataKeys[e.NewEditIndex].Value.ToString());
     }
-    protected void gv1_RowDeleting(object sender, GridViewDeleteEventArgs e) {
+    protected void gv_RowDeleting(object sender, GridViewDeleteEventArgs e) {
         if (!check) return;
         e.Cancel = true;
         string id = e.Keys[0].ToString();
@@ -96,7 +96,7 @@ public partial class opt_xxfb : System.Web.UI.Page {
 
     protected void Back_Click(object sender, EventArgs e) {
         right_xxfb.Visible = true;
-        right_eidt.Visible = false;
+        right_edit.Visible = false;
         gv.DataBind();
     }
     #endregion
@@ -106,7 +106,7 @@ public partial class opt_xxfb : System.Web.UI.Page {
     /// </summary>
     private void SetEditDiv(string id) {
         right_xxfb.Visible = false;
-        right_eidt.Visible = true;
+        right_edit.Visible = true;
         e_id.Value = id;
         Posts p = new Posts(id);
         if (p.state) {

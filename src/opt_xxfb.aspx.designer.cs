@@ -8,7 +8,7 @@ public partial class opt_xxfb {
     protected global::System.Web.UI.WebControls.SqlDataSource ds;
     protected global::System.Web.UI.WebControls.SqlDataSource ds2;
     protected global::System.Web.UI.WebControls.Label recordcount;
-    protected global::System.Web.UI.HtmlControls.HtmlGenericControl right_eidt;
+    protected global::System.Web.UI.HtmlControls.HtmlGenericControl right_edit;
     protected global::System.Web.UI.WebControls.HiddenField e_id;
     protected global::System.Web.UI.WebControls.HiddenField e_annexfile;
     protected global::System.Web.UI.WebControls.Label msg_postinf;

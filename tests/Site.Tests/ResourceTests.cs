@@ -120,7 +120,7 @@ public class ResourceTests(SiteFixture site)
         Assert.Contains("验证码错误", site.NewBrowser().Get("Export.aspx?key=x&title=t").TextOf("head"));
         var s = site.LogIn(SiteFixture.Student, SiteFixture.StudentPassword, out var my);
         Assert.Contains("权限检查未通过", s.Get("Export.aspx" + my.Url.Query + "&title=t").TextOf("head"));
-        var x = Exported(Type("多媒体教室"), "pn_pn_export", out _);
+        var x = Exported(Type("多媒体教室"), "pn_export", out _);
         Assert.Equal("清单", x.TextOf("head"));
         Assert.Contains("3 01 多媒体教室 JS-101", T(x));
         Assert.DoesNotContain("PC-001", T(x));
@@ -130,7 +130,7 @@ public class ResourceTests(SiteFixture site)
     public void Export_gives_an_xls_of_the_listed_rows_and_the_site_stays_up()
     {
         var l = Type("多媒体教室");
-        Exported(l, "pn_pn_export", out var xls);
+        Exported(l, "pn_export", out var xls);
         System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
         using var r = ExcelDataReader.ExcelReaderFactory.CreateReader(new MemoryStream(xls));
         while (r.Name != "tmp") Assert.True(r.NextResult());
