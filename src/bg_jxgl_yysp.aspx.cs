@@ -76,8 +76,8 @@ public class opt_jx_yysp : System.Web.UI.Page
             return;
         }
         recordcount.Text = ((DataView)ds1.Select(DataSourceSelectArguments.Empty)).Count.ToString();
-        app_order t = new app_order();
-        t.ReplaceCol(gv1, 7);
+        app_order ao = new app_order();
+        ao.ReplaceCol(gv1, 7);
     }
 
     protected void databind(object sender, EventArgs e)
@@ -92,8 +92,8 @@ public class opt_jx_yysp : System.Web.UI.Page
         }
         e.Cancel = true;
         int id = (int)e.Keys[0];
-        app_order t = new app_order();
-        if (t.DeleteOneOrder(id))
+        app_order ao = new app_order();
+        if (ao.DeleteOneOrder(id))
         {
             msg_panel.Text = "删除预约并释放资源成功";
             gv1.DataBind();
@@ -137,8 +137,6 @@ public class opt_jx_yysp : System.Web.UI.Page
             msg_panel.Text = "请选择要批量执行的操作";
             return;
         }
-        SqlDatacns dc = new SqlDatacns();
-        SystemLogs sl = new SystemLogs();
         int id = 0;
         int opok = 0;
         int ok = 0;

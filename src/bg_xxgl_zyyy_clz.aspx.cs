@@ -166,7 +166,6 @@ public class opt_xx_newzyyy : System.Web.UI.Page
         rightdiv_time.Visible = false;
         rightdiv_room.Visible = false;
         pn_msg.Text = "预约时间：" + HttpUtility.HtmlEncode(thetime.Value) + "&nbsp;&nbsp;预约场所：" + HttpUtility.HtmlEncode(pn_gldw.SelectedItem.Text);
-        dc.Scl(@"select ");
         if (Request.QueryString["zid"] != null)
         {
             right_list.Visible = false;

@@ -88,7 +88,6 @@ public partial class opt_jx_plyy : System.Web.UI.Page
         else if (!string.IsNullOrEmpty(add_users.Text))
         {
             System.Data.DataTable dt = new System.Data.DataTable();
-            dc.dt("select bh,id from [zy_list]");
             foreach (string s in thead.Split(','))
                 dt.Columns.Add(s);
             foreach (string s in add_users.Text.Split(System.Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))

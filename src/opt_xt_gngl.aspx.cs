@@ -134,7 +134,6 @@ public partial class opt_xt_gngl : System.Web.UI.Page
     protected void clk_save_Click(object sender, EventArgs e)
     {
         if (false == check) return;
-        ControlSetting cs = new ControlSetting();
         int sortid = Convert.ToInt32(lmid.Value);
         Sortinf sort = new Sortinf(sortid);
         if (lmtitle.Text != "") sort.title = lmtitle.Text;
@@ -143,7 +142,7 @@ public partial class opt_xt_gngl : System.Web.UI.Page
         if (lmtaxis.Text != "") sort.taxis = Convert.ToInt32(lmtaxis.Text);
         else sort.taxis = 0;
         sort.body = lmbody.Text;
-        sort.roles = cs.Get_ChecklistValues(lmroles);
+        sort.roles = ct.Get_ChecklistValues(lmroles);
         sort.spuserlist = lmspuser.Text;
         sort.link = lmlink.Text;
         if (0 == sortid) {

@@ -113,7 +113,7 @@ public partial class opt_xt_yhtj : System.Web.UI.Page {
         //角色
         string roles = add_roles.SelectedValue;
         //部门
-        string yx = ((object)dc.Scl("select f_id from [code_role] where code='" + (roles ?? "").Replace("'", "''") + "'")).ToString();
+        string yx = dc.Scl("select f_id from [code_role] where code='" + (roles ?? "").Replace("'", "''") + "'").ToString();
         string subyx = add_dw.SelectedValue;
         string bh = subyx;
         if (roles == "") roles = "stu";
@@ -124,7 +124,6 @@ public partial class opt_xt_yhtj : System.Web.UI.Page {
         string username = "";
         string userpw = ""; string xm = "";
         string xb = "";
-        string bc = "";
         //当前数据库中最大的ID值
         int nid = (int)dc.Scl("select max(id) from sys_users");
         SqlDataAdapter da = new SqlDataAdapter("select id,username,password,email,active,userkind,roles,yx,subyx,bh,xm,xb from [sys_users] where 1=2", Config.Constr);

@@ -29,7 +29,6 @@ public partial class opt_xx_jbxx : System.Web.UI.Page {
             cs.SetDropList(zzmm, "select code as id, name as code,name from code_zzmm order by id", uc.zzmm);
             email.Text = uc.email;
             if (uc.userkind == "sir") msg_ssdz.InnerText = "办公地址";
-            xm.Text = uc.xm;
             cs.SetDropList(xq, ComSqlStr.xq, uc.xq);
             yddh.Text = uc.yddh;
             yddhs.Text = uc.yddhs;

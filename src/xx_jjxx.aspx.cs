@@ -28,7 +28,7 @@ public partial class opt_xx_jjxx : System.Web.UI.Page
             xm.Text = user.xm;
             xb.SelectedValue = user.xb;
             ct.SetDropList(mz, "select code as id, name as code, name from code_mz order by id", user.mz);
-            email.Text = ((Userinf)user).email;
+            email.Text = user.email;
             yddh.Text = user.yddh;
         }
     }

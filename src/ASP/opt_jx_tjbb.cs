@@ -26,10 +26,6 @@ namespace ASP {
         
         protected global::System.Web.UI.WebControls.LinkButton sc_stat;
         
-        protected global::System.Web.UI.WebControls.LinkButton LinkButton1;
-        
-        protected global::System.Web.UI.WebControls.LinkButton LinkButton2;
-        
         protected global::System.Web.UI.WebControls.Label msg_panel;
         
         protected global::System.Web.UI.WebControls.GridView gv1;
@@ -70,10 +66,8 @@ namespace ASP {
         private void def() {
             SqlDatacns db = new SqlDatacns();
             DataTable table = new DataTable();
-            table.Columns.Clear();
             table.Columns.Add("统计项");
             table.Columns.Add("数据");
-            table.Rows.Clear();
             table.Rows.Add(new object[] { "用户数", db.Scl("select count(*) from [sys_users]") });
             table.Rows.Add(new object[] { "设备数", db.Scl("select count(*) from [zy_list]") });
             table.Rows.Add(new object[] { "预约数", db.Scl("select count(*) from [zy_orders]") });

@@ -129,7 +129,7 @@ namespace ASP {
             int userId = Convert.ToInt32(gv1.DataKeys[e.NewSelectedIndex].Values[1]);
             if (userId > 0) {
                 Userinf_Com user = new Userinf_Com(userId);
-                msg_userinf.Text = "用户信息：" + ((Userinf)user).username + " " + ((Userinf)user).userkind + " " + user.xm + " " + user.yddh;
+                msg_userinf.Text = "用户信息：" + user.username + " " + user.userkind + " " + user.xm + " " + user.yddh;
                 sc_lookup.Visible = true;
                 MySession.objsel = userId.ToString();
                 sc_lookup.PostBackUrl = "~/opt_xx_xxhz.aspx?fid=7&uid=" + userId + "&key=" + MySession.Key;

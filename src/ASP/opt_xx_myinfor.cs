@@ -65,11 +65,11 @@ namespace ASP {
             if (!check) return;
             if (!IsPostBack) {
                 Userinf_Com user = new Userinf_Com(MySession.UserID);
-                xx_usn.Text = "用户：" + ((Userinf)user).username;
+                xx_usn.Text = "用户：" + user.username;
                 xx_xm.Text = "姓名：" + user.xm;
                 xx_tel.Text = "电话：" + user.yddh;
-                xx_email.Text = "邮箱：" + ((Userinf)user).email;
-                xx_dw.Text = "单位：" + ((Userinf)user).yxmc;
+                xx_email.Text = "邮箱：" + user.email;
+                xx_dw.Text = "单位：" + user.yxmc;
                 post.InnerHtml = Com_Posts.GetPostsString(5);
             }
             ds1.ConnectionString = Config.Constr;

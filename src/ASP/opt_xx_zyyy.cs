@@ -188,8 +188,8 @@ namespace ASP {
         private void ShowEdit(string id) {
             right_edit.Visible = true;
             right_list.Visible = false;
-            cs.ControlReset((Control)right_edit);
-            cs.SetValue(he_id, (object)id);
+            cs.ControlReset(right_edit);
+            cs.SetValue(he_id, id);
             if (id != "0") {
                 object[] row = dc.DBtopline("select gldw, type, bh, mc, ksyrs, szd, kzqip from [zy_list] where id='" + SqlText(id) + "'");
                 if (row.Length > 0) {
