@@ -28,14 +28,14 @@ public partial class opt_jx_zydr : System.Web.UI.Page
         {
             ct.SetGridView(gv2);
             gv2.AllowPaging = false;
-            StringBuilder h1 = new StringBuilder();
-            h1.AppendLine("<table style=\"width: 450px;\"><tr>");
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("<table style=\"width: 450px;\"><tr>");
             foreach (string s in thead.Split(','))
             {
-                h1.Append("<th>" + s + "</th>");
+                sb.Append("<th>" + s + "</th>");
             }
-            h1.AppendLine("</tr></table>");
-            gvhead.InnerHtml = h1.ToString();
+            sb.AppendLine("</tr></table>");
+            gvhead.InnerHtml = sb.ToString();
         }
     }
 
@@ -45,25 +45,25 @@ public partial class opt_jx_zydr : System.Web.UI.Page
 
         if (e_file.HasFile)
         {
-            FileExc fl = new FileExc();
-            fl.ChildFolder = "temp";
-            if (fl.Upload(e_file))
+            FileExc fe = new FileExc();
+            fe.ChildFolder = "temp";
+            if (fe.Upload(e_file))
             {
-                DataSetFromFile ds = new DataSetFromFile();
-                DataSet myds = ds.ReadExcel(fl.FilePath);
+                DataSetFromFile dsf = new DataSetFromFile();
+                DataSet ds = dsf.ReadExcel(fe.FilePath);
 
-                try { fl.DeleteFile(fl.FileID); }
+                try { fe.DeleteFile(fe.FileID); }
                 catch {}
 
-                if (myds.Tables.Count > 0)
+                if (ds.Tables.Count > 0)
                 {
-                    gv2.DataSource = myds.Tables[0];
+                    gv2.DataSource = ds.Tables[0];
                     gv2.DataBind();
                     sysmsg.Text = "数据缓存成功，请仔细检查后提交";
                 }
                 else
                     sysmsg.Text = "数据缓存失败，请重试";
-                myds.Dispose();
+                ds.Dispose();
             }
             else
                 sysmsg.Text = "文件上传失败";
@@ -72,25 +72,25 @@ public partial class opt_jx_zydr : System.Web.UI.Page
             sysmsg.Text = "请按要求选择导入文件或者输入数据列表";
         else
         {
-            DataTable dt1 = new DataTable();
+            DataTable dt = new DataTable();
             foreach (string s in thead.Split(','))
             {
-                dt1.Columns.Add(s);
+                dt.Columns.Add(s);
             }
-            foreach (string s1 in add_users.Text.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
+            foreach (string s in add_users.Text.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
             {
-                string s = s1.Replace("\t", ",");
+                string ns = s.Replace("\t", ",");
                 try
                 {
-                    string[] dta = s.Split(',');
-                    if (dta[0].Trim() != "") dt1.Rows.Add(dta);
+                    string[] sa = ns.Split(',');
+                    if (sa[0].Trim() != "") dt.Rows.Add(sa);
                 }
                 catch
                 {
                     sysmsg.Text = "部分行的数据不合规范，已被丢弃";
                 }
             }
-            gv2.DataSource = dt1;
+            gv2.DataSource = dt;
             gv2.DataBind();
             if (sysmsg.Text == "")
                 sysmsg.Text = "数据缓存成功，请仔细检查后提交";
@@ -108,10 +108,10 @@ public partial class opt_jx_zydr : System.Web.UI.Page
     {
         if (!check) return;
 
-        SqlDataAdapter ada = new SqlDataAdapter(@"select id,gldw,type,bh,mc,ksyrs,szd,kzqip from [zy_list] where 1=2", Config.Constr);
-        new SqlCommandBuilder(ada);
-        DataTable dst = new DataTable();
-        ada.Fill(dst);
+        SqlDataAdapter da = new SqlDataAdapter(@"select id,gldw,type,bh,mc,ksyrs,szd,kzqip from [zy_list] where 1=2", Config.Constr);
+        new SqlCommandBuilder(da);
+        DataTable dt = new DataTable();
+        da.Fill(dt);
 
         string ip = "";
         string bh = "";
@@ -119,33 +119,33 @@ public partial class opt_jx_zydr : System.Web.UI.Page
         string lx = "";
         string szd = "";
 
-        DataRow adar;
+        DataRow row;
 
-        foreach (GridViewRow z in gv2.Rows)
+        foreach (GridViewRow gr in gv2.Rows)
         {
-            ip = Server.HtmlDecode(z.Cells[0].Text.Replace("&nbsp;", "")).Trim();
-            bh = Server.HtmlDecode(z.Cells[1].Text.Replace("&nbsp;", "")).Trim();
-            mc = Server.HtmlDecode(z.Cells[2].Text.Replace("&nbsp;", "")).Trim();
-            lx = Server.HtmlDecode(z.Cells[3].Text.Replace("&nbsp;", "")).Trim();
-            szd = Server.HtmlDecode(z.Cells[4].Text.Replace("&nbsp;", "")).Trim();
+            ip = Server.HtmlDecode(gr.Cells[0].Text.Replace("&nbsp;", "")).Trim();
+            bh = Server.HtmlDecode(gr.Cells[1].Text.Replace("&nbsp;", "")).Trim();
+            mc = Server.HtmlDecode(gr.Cells[2].Text.Replace("&nbsp;", "")).Trim();
+            lx = Server.HtmlDecode(gr.Cells[3].Text.Replace("&nbsp;", "")).Trim();
+            szd = Server.HtmlDecode(gr.Cells[4].Text.Replace("&nbsp;", "")).Trim();
 
             if (bh != "" && ip != "")
             {
-                adar = dst.NewRow();
-                adar["gldw"] = "01";
-                adar["type"] = lx;
-                adar["bh"] = bh;
-                adar["mc"] = mc;
-                adar["ksyrs"] = 1;
-                adar["szd"] = szd;
-                adar["kzqip"] = ip;
-                dst.Rows.Add(adar);
+                row = dt.NewRow();
+                row["gldw"] = "01";
+                row["type"] = lx;
+                row["bh"] = bh;
+                row["mc"] = mc;
+                row["ksyrs"] = 1;
+                row["szd"] = szd;
+                row["kzqip"] = ip;
+                dt.Rows.Add(row);
             }
         }
-        int i=ada.Update(dst);
-        dst.Dispose();
-        ada.Dispose();
-        sysmsg.Text = "新增 " + i + " 个资源";
+        int rs=da.Update(dt);
+        dt.Dispose();
+        da.Dispose();
+        sysmsg.Text = "新增 " + rs + " 个资源";
 
         addusers.Enabled = false;
     }
