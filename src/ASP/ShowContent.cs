@@ -1,6 +1,5 @@
 namespace ASP {
     using System;
-    using Microsoft.VisualBasic;
     using System.Web;
     using System.Web.Caching;
     using System.Web.DynamicData;
@@ -12,8 +11,6 @@ namespace ASP {
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
-    using Microsoft.VisualBasic.CompilerServices;
-    using System.Web.UI.MobileControls;
     using System.Security.Cryptography;
     
     

@@ -1,6 +1,4 @@
 namespace ASP {
-    using Microsoft.VisualBasic;
-    using Microsoft.VisualBasic.CompilerServices;
     using System.Data.SqlClient;
     using System;
     using System.Web;
@@ -14,7 +12,6 @@ namespace ASP {
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
-    using System.Web.UI.MobileControls;
     using System.Security.Cryptography;
     
     

@@ -1,6 +1,4 @@
 namespace ASP {
-    using Microsoft.VisualBasic;
-    using Microsoft.VisualBasic.CompilerServices;
     using System.Data.SqlClient;
     using System;
     using System.Text;
@@ -16,7 +14,6 @@ namespace ASP {
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
     using System.Data;
-    using System.Web.UI.MobileControls;
     using System.Security.Cryptography;
     
     
