@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 using SQLitePCL;
 
-sealed class Param { public string Name; public int Index; public object V; public C C; }
+sealed class Param { public string Name; public int Index; public object V; public ValueKind C; }
 
 sealed class ColDef { public string Table, Name, Type; public bool NotNull, Pk, Ident; }
 
@@ -41,7 +41,7 @@ sealed class Catalog
 }
 
 // Dates are stored as 'yyyy-MM-dd HH:mm:ss[.fff]' text.
-static class D
+static class Dates
 {
 	static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 	static readonly string[] Formats = (from d in new[] { "yyyy-M-d", "yyyy/M/d", "M/d/yyyy", "yyyy.M.d", "yyyyMMdd", "yyyy年M月d日" }
@@ -91,9 +91,9 @@ static class Funcs
 	{
 		v = N(v);
 		if (v == null) return null;
-		var d = D.From(v);
+		var d = Dates.From(v);
 		if (d == null) throw new Exception("Conversion failed when converting date and/or time from character string.");
-		return D.Canon(d.Value);
+		return Dates.Canon(d.Value);
 	}
 
 	static object Str(object v) => N(v) switch
@@ -107,7 +107,7 @@ static class Funcs
 	static object Fmt(object v, object style)
 	{
 		v = N(v); if (v == null) return null;
-		var d = v is string s && !D.CanonRx.IsMatch(s) && !Regex.IsMatch(s, @"^\d{4}-\d\d-\d\d$") ? null : D.From(v);
+		var d = v is string s && !Dates.CanonRx.IsMatch(s) && !Regex.IsMatch(s, @"^\d{4}-\d\d-\d\d$") ? null : Dates.From(v);
 		if (d == null) return Str(v);
 		string f = Convert.ToInt32(N(style) ?? 0L) switch
 		{
@@ -188,7 +188,7 @@ sealed class Session : IDisposable
 	}
 
 	// Runs a T-SQL batch and writes its result tokens to w.
-	public SqlErr Run(string sql, Dictionary<string, Param> ps, W w, bool rpc)
+	public SqlErr Run(string sql, Dictionary<string, Param> ps, TdsWriter w, bool rpc)
 	{
 		int tok = rpc ? 0xFF : 0xFD;
 		try
@@ -208,9 +208,9 @@ sealed class Session : IDisposable
 		}
 	}
 
-	void Stmt(List<Tok> st, Dictionary<string, Param> ps, W w, int tok, int more)
+	void Stmt(List<Tok> st, Dictionary<string, Param> ps, TdsWriter w, int tok, int more)
 	{
-		var f = st[0].K == K.Id ? st[0].S.ToLowerInvariant() : "";
+		var f = st[0].K == TokKind.Id ? st[0].S.ToLowerInvariant() : "";
 		string Name(int i) => i < st.Count ? st[i].S : "";
 		switch (f)
 		{
@@ -222,8 +222,8 @@ sealed class Session : IDisposable
 			case "create" when st.Count > 1 && st[1].Is("table"):
 				foreach (var s in CreateTable(st)) Exec(s);
 				Catalog.Invalidate(); w.Done(tok, more, 0, 0); return;
-			case "insert": if (!st[1].Is("into")) st.Insert(1, new Tok(K.Id, "into")); break;
-			case "delete": if (!st[1].Is("from")) st.Insert(1, new Tok(K.Id, "from")); break;
+			case "insert": if (!st[1].Is("into")) st.Insert(1, new Tok(TokKind.Id, "into")); break;
+			case "delete": if (!st[1].Is("from")) st.Insert(1, new Tok(TokKind.Id, "from")); break;
 			case "select": case "update": case "create": break;
 			default: throw new SqlErr(156, $"Incorrect syntax near '{st[0].S}'.");
 		}
@@ -268,7 +268,7 @@ sealed class Session : IDisposable
 		}
 	}
 
-	void Result(sqlite3_stmt stmt, int n, List<object[]> rows, Rewriter rw, W w)
+	void Result(sqlite3_stmt stmt, int n, List<object[]> rows, Rewriter rw, TdsWriter w)
 	{
 		var items = rw.Items(); if (items != null && items.Count != n) items = null;
 		var cat = Catalog.Get(db);
@@ -287,10 +287,10 @@ sealed class Session : IDisposable
 		w.ColMeta(cols);
 		if (Browse)
 		{
-			var x = new W();
+			var x = new TdsWriter();
 			foreach (var t in tabs) { x.B(1); x.U16(t.Length); x.Raw(Encoding.Unicode.GetBytes(t)); }
 			w.B(0xA4); w.U16((int)x.M.Length); w.Raw(x.M.ToArray());
-			x = new W();
+			x = new TdsWriter();
 			for (int i = 0; i < n; i++)
 			{
 				var d = cols[i].Def; bool diff = d != null && d.Name != cols[i].Name;
@@ -307,15 +307,15 @@ sealed class Session : IDisposable
 	// text columns COLLATE NOCASE, and triggers that coerce bit/int/float/datetime values on write as SQL Server would.
 	List<string> CreateTable(List<Tok> st)
 	{
-		int lp = st.FindIndex(x => x.K == K.LP); if (lp < 0) throw new SqlErr(102, "Incorrect syntax near the table name.");
+		int lp = st.FindIndex(x => x.K == TokKind.LP); if (lp < 0) throw new SqlErr(102, "Incorrect syntax near the table name.");
 		string name = st[lp - 1].S, ident = null;
 		var rw = new Rewriter(st, new Catalog(), new());
 		int d = 0, s0 = lp + 1, rp = -1; var items = new List<(int, int)>();
 		for (int i = lp; i < st.Count; i++)
 		{
-			if (st[i].K == K.LP) { if (d++ == 0) continue; }
-			else if (st[i].K == K.RP) { if (--d == 0) { items.Add((s0, i)); rp = i; break; } }
-			else if (d == 1 && st[i].K == K.Comma) { items.Add((s0, i)); s0 = i + 1; }
+			if (st[i].K == TokKind.LP) { if (d++ == 0) continue; }
+			else if (st[i].K == TokKind.RP) { if (--d == 0) { items.Add((s0, i)); rp = i; break; } }
+			else if (d == 1 && st[i].K == TokKind.Comma) { items.Add((s0, i)); s0 = i + 1; }
 		}
 		var parts = new List<string>(); var norm = new List<string>();
 		foreach (var (s, e) in items)
@@ -324,19 +324,19 @@ sealed class Session : IDisposable
 			var f = st[s];
 			if (f.Is("constraint") || f.Is("primary") || f.Is("unique") || f.Is("foreign") || f.Is("check") || f.Is("index"))
 			{
-				var pk = st.GetRange(s, e - s).SkipWhile(x => x.K != K.LP).Where(x => x.IsName && !x.Is("asc") && !x.Is("desc")).ToList();
+				var pk = st.GetRange(s, e - s).SkipWhile(x => x.K != TokKind.LP).Where(x => x.IsName && !x.Is("asc") && !x.Is("desc")).ToList();
 				if (ident != null && st.GetRange(s, e - s).Exists(x => x.Is("primary")) && pk.Count == 1 && pk[0].S.Equals(ident, StringComparison.OrdinalIgnoreCase)) continue;
 				parts.Add(rw.Run(s, e)); continue;
 			}
 			string col = f.S; int j = s + 1; string type = j < e ? st[j++].S.ToLowerInvariant() : "nvarchar", args = null;
-			if (j < e && st[j].K == K.LP) { int m = j; while (st[m].K != K.RP) m++; args = string.Concat(st.GetRange(j + 1, m - j - 1).Select(x => x.S)).ToLowerInvariant(); j = m + 1; }
+			if (j < e && st[j].K == TokKind.LP) { int m = j; while (st[m].K != TokKind.RP) m++; args = string.Concat(st.GetRange(j + 1, m - j - 1).Select(x => x.S)).ToLowerInvariant(); j = m + 1; }
 			var rest = st.GetRange(j, e - j);
 			if (rest.Exists(x => x.Is("identity"))) { ident = col; parts.Add(TSql.QI(col) + " INTEGER PRIMARY KEY AUTOINCREMENT"); continue; }
 			var cls = TSql.TypeClass(type);
-			if (cls == C.Text && (args == "max" || type is "text" or "ntext" or "xml")) type = "ntext";
+			if (cls == ValueKind.Text && (args == "max" || type is "text" or "ntext" or "xml")) type = "ntext";
 			else if (args != null && args != "max") type += "(" + args + ")";
 			var sb = new StringBuilder(TSql.QI(col) + " " + type);
-			if (cls == C.Text) sb.Append(" COLLATE NOCASE");
+			if (cls == ValueKind.Text) sb.Append(" COLLATE NOCASE");
 			for (int k = j; k < e; k++)
 			{
 				if (st[k].Is("collate")) { k++; continue; }
@@ -352,7 +352,7 @@ sealed class Session : IDisposable
 				sb.Append(" " + rw.Run(k, q2)); k = q2 - 1;
 			}
 			parts.Add(sb.ToString());
-			var fn = cls switch { C.Bit => "tsql_bit", C.Int => "tsql_int", C.Num => "tsql_num", C.Date => "tsql_dt", _ => null };
+			var fn = cls switch { ValueKind.Bit => "tsql_bit", ValueKind.Int => "tsql_int", ValueKind.Num => "tsql_num", ValueKind.Date => "tsql_dt", _ => null };
 			if (fn != null) norm.Add($"{TSql.QI(col)}={fn}({TSql.QI(col)})");
 		}
 		var res = new List<string> { $"CREATE TABLE {TSql.QI(name)} ({string.Join(", ", parts)})" };
@@ -397,13 +397,13 @@ sealed class OutCol
 					return c;
 				case "binary": case "varbinary": case "image": case "blob": return Big(Set(c, 0xA5, 0), rows, i, b == "image" || type.Contains("max"));
 			}
-			if (TSql.TypeClass(b) == C.Text) return Big(Set(c, 0xE7, 0), rows, i, b is "ntext" or "text" or "xml" || type.Contains("max"));
+			if (TSql.TypeClass(b) == ValueKind.Text) return Big(Set(c, 0xE7, 0), rows, i, b is "ntext" or "text" or "xml" || type.Contains("max"));
 		}
 		bool s = false, dbl = false, lng = false, big = false, bin = false, date = true;
 		foreach (var r in rows)
 			switch (r[i])
 			{
-				case string x: s = true; date &= D.CanonRx.IsMatch(x); break;
+				case string x: s = true; date &= Dates.CanonRx.IsMatch(x); break;
 				case double: dbl = true; break;
 				case long l: lng = true; big |= l < int.MinValue || l > int.MaxValue; break;
 				case byte[]: bin = true; break;

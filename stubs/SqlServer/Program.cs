@@ -32,7 +32,7 @@ static class Program
 				foreach (var f in inits)
 					foreach (var batch in Regex.Split(File.ReadAllText(f), @"^\s*GO\s*;?\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
 					{
-						var err = s.Run(batch, new(), new W(), false);
+						var err = s.Run(batch, new(), new TdsWriter(), false);
 						if (err == null) continue;
 						Console.Error.WriteLine($"{f}: error {err.Number}: {err.Message}");
 						s.Dispose();

@@ -6,7 +6,7 @@ using System.Numerics;
 using System.Text;
 
 // Token stream writer (little-endian).
-sealed class W
+sealed class TdsWriter
 {
 	public readonly MemoryStream M = new();
 	public static readonly byte[] Coll = { 0x09, 0x04, 0xD0, 0x00, 0x34 }; // SQL_Latin1_General_CP1_CI_AS
@@ -20,13 +20,13 @@ sealed class W
 
 	public void Error(int num, string msg)
 	{
-		var x = new W(); if (msg.Length > 4000) msg = msg[..4000];
+		var x = new TdsWriter(); if (msg.Length > 4000) msg = msg[..4000];
 		x.U32(num); x.B(1); x.B(16); x.U16(msg.Length); x.Raw(Encoding.Unicode.GetBytes(msg)); x.BStr("SQLSTANDIN"); x.BStr(""); x.U32(1);
 		B(0xAA); U16((int)x.M.Length); Raw(x.M.ToArray());
 	}
 
-	public void Env(int type, string nv, string ov) { var x = new W(); x.B(type); x.BStr(nv); x.BStr(ov); B(0xE3); U16((int)x.M.Length); Raw(x.M.ToArray()); }
-	public void EnvBin(int type, byte[] nv, byte[] ov) { var x = new W(); x.B(type); x.B(nv.Length); x.Raw(nv); x.B(ov.Length); x.Raw(ov); B(0xE3); U16((int)x.M.Length); Raw(x.M.ToArray()); }
+	public void Env(int type, string nv, string ov) { var x = new TdsWriter(); x.B(type); x.BStr(nv); x.BStr(ov); B(0xE3); U16((int)x.M.Length); Raw(x.M.ToArray()); }
+	public void EnvBin(int type, byte[] nv, byte[] ov) { var x = new TdsWriter(); x.B(type); x.B(nv.Length); x.Raw(nv); x.B(ov.Length); x.Raw(ov); B(0xE3); U16((int)x.M.Length); Raw(x.M.ToArray()); }
 
 	public void ColMeta(OutCol[] cols)
 	{
@@ -59,7 +59,7 @@ sealed class W
 
 	public void Val(OutCol c, object v)
 	{
-		if (c.T == 0x6F && v != null) v = D.From(v);
+		if (c.T == 0x6F && v != null) v = Dates.From(v);
 		if (v == null && c.Fixed != 0) { for (int k = 0; k < c.Len; k++) B(0); return; }
 		if (v == null)
 		{
@@ -85,7 +85,7 @@ sealed class W
 				}
 			case 0x6F:
 				{
-					var dt = (DateTime)v; int days = (dt.Date - D.Base).Days; long t = (long)Math.Round(dt.TimeOfDay.Ticks * 300.0 / TimeSpan.TicksPerSecond);
+					var dt = (DateTime)v; int days = (dt.Date - Dates.Base).Days; long t = (long)Math.Round(dt.TimeOfDay.Ticks * 300.0 / TimeSpan.TicksPerSecond);
 					if (t >= 25920000) { days++; t = 0; }
 					L(8); U32((uint)days); U32(t); return;
 				}
@@ -98,10 +98,10 @@ sealed class W
 	}
 }
 
-sealed class R
+sealed class TdsReader
 {
 	public readonly byte[] D; public int P;
-	public R(byte[] d, int p) { D = d; P = p; }
+	public TdsReader(byte[] d, int p) { D = d; P = p; }
 	public bool End => P >= D.Length;
 	public int U8() => D[P++];
 	public int U16() { int v = D[P] | D[P + 1] << 8; P += 2; return v; }
@@ -127,11 +127,11 @@ sealed class TdsConn
 			{
 				var (type, status, data) = Read();
 				if (data == null) break;
-				var w = new W();
+				var w = new TdsWriter();
 				try { Handle(type, status, data, w); }
 				catch (Exception e) when (e is not IOException)
 				{
-					w = new W(); w.Error(e is SqlErr se ? se.Number : 50000, e.Message); w.Done(0xFD, 2, 0, 0);
+					w = new TdsWriter(); w.Error(e is SqlErr se ? se.Number : 50000, e.Message); w.Done(0xFD, 2, 0, 0);
 				}
 				Send(w);
 				if (nextPkt > 0) { pkt = nextPkt; nextPkt = 0; }
@@ -162,7 +162,7 @@ sealed class TdsConn
 		return true;
 	}
 
-	void Send(W w)
+	void Send(TdsWriter w)
 	{
 		var d = w.M.ToArray(); int o = 0, id = 1;
 		do
@@ -173,7 +173,7 @@ sealed class TdsConn
 		} while (o < d.Length);
 	}
 
-	void Handle(int type, int status, byte[] data, W w)
+	void Handle(int type, int status, byte[] data, TdsWriter w)
 	{
 		switch (type)
 		{
@@ -191,27 +191,27 @@ sealed class TdsConn
 				int hl = (int)BitConverter.ToUInt32(data, 0);
 				if (hl < 4 || hl > data.Length) hl = 0;
 				if (type == 1) sess.Run(Encoding.Unicode.GetString(data, hl, data.Length - hl), new(), w, false);
-				else Rpc(new R(data, hl), w);
+				else Rpc(new TdsReader(data, hl), w);
 				return;
 			default: throw new SqlErr(50000, "The SQL Server stand-in does not support TDS packet type " + type + ".");
 		}
 	}
 
-	void Login(byte[] d, W w)
+	void Login(byte[] d, TdsWriter w)
 	{
 		string Str(int at) => Encoding.Unicode.GetString(d, d[at] | d[at + 1] << 8, (d[at + 2] | d[at + 3] << 8) * 2);
 		int size = BitConverter.ToInt32(d, 8); size = size <= 0 ? 4096 : Math.Clamp(size, 512, 32767);
 		var db = Str(68); if (db == "") db = "master";
 		sess = new Session(path);
-		w.Env(1, db, "master"); w.EnvBin(7, W.Coll, Array.Empty<byte>()); w.Env(2, "us_english", "");
-		var x = new W(); x.B(1); x.Raw(new byte[] { 0x74, 0, 0, 4 }); x.BStr("Microsoft SQL Server"); x.Raw(new byte[] { 15, 0, 0x07, 0xD0 });
+		w.Env(1, db, "master"); w.EnvBin(7, TdsWriter.Coll, Array.Empty<byte>()); w.Env(2, "us_english", "");
+		var x = new TdsWriter(); x.B(1); x.Raw(new byte[] { 0x74, 0, 0, 4 }); x.BStr("Microsoft SQL Server"); x.Raw(new byte[] { 15, 0, 0x07, 0xD0 });
 		w.B(0xAD); w.U16((int)x.M.Length); w.Raw(x.M.ToArray());
 		w.Env(4, size.ToString(), "4096");
 		w.Done(0xFD, 0, 0, 0);
 		nextPkt = size;
 	}
 
-	void Rpc(R r, W w)
+	void Rpc(TdsReader r, TdsWriter w)
 	{
 		while (!r.End)
 		{
@@ -235,25 +235,25 @@ sealed class TdsConn
 		}
 	}
 
-	static (object, C) Value(R r)
+	static (object, ValueKind) Value(TdsReader r)
 	{
 		int t = r.U8();
 		switch (t)
 		{
-			case 0x1F: return (null, C.None);
-			case 0x30: return ((long)r.U8(), C.Int);
-			case 0x32: return ((long)r.U8(), C.Bit);
-			case 0x34: return ((long)(short)r.U16(), C.Int);
-			case 0x38: return ((long)(int)r.U32(), C.Int);
-			case 0x7F: return ((long)r.U64(), C.Int);
-			case 0x3B: return ((double)BitConverter.ToSingle(r.Bytes(4)), C.Num);
-			case 0x3E: return (BitConverter.ToDouble(r.Bytes(8)), C.Num);
-			case 0x3C: case 0x7A: return (Money(r, t == 0x3C ? 8 : 4), C.Num);
-			case 0x3D: case 0x3A: return (Dt(r, t == 0x3D ? 8 : 4), C.Date);
+			case 0x1F: return (null, ValueKind.None);
+			case 0x30: return ((long)r.U8(), ValueKind.Int);
+			case 0x32: return ((long)r.U8(), ValueKind.Bit);
+			case 0x34: return ((long)(short)r.U16(), ValueKind.Int);
+			case 0x38: return ((long)(int)r.U32(), ValueKind.Int);
+			case 0x7F: return ((long)r.U64(), ValueKind.Int);
+			case 0x3B: return ((double)BitConverter.ToSingle(r.Bytes(4)), ValueKind.Num);
+			case 0x3E: return (BitConverter.ToDouble(r.Bytes(8)), ValueKind.Num);
+			case 0x3C: case 0x7A: return (Money(r, t == 0x3C ? 8 : 4), ValueKind.Num);
+			case 0x3D: case 0x3A: return (Dt(r, t == 0x3D ? 8 : 4), ValueKind.Date);
 			case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24:
 				{
 					r.U8(); int n = r.U8();
-					var c = t switch { 0x26 => C.Int, 0x68 => C.Bit, 0x6F => C.Date, 0x24 => C.Text, _ => C.Num };
+					var c = t switch { 0x26 => ValueKind.Int, 0x68 => ValueKind.Bit, 0x6F => ValueKind.Date, 0x24 => ValueKind.Text, _ => ValueKind.Num };
 					if (n == 0) return (null, c);
 					object v = t switch
 					{
@@ -269,19 +269,19 @@ sealed class TdsConn
 			case 0x6A: case 0x6C:
 				{
 					r.U8(); r.U8(); int sc = r.U8(), n = r.U8();
-					if (n == 0) return (null, C.Num);
+					if (n == 0) return (null, ValueKind.Num);
 					bool pos = r.U8() == 1; var bi = new BigInteger(r.Bytes(n - 1).Concat(new byte[] { 0 }).ToArray());
 					double v = (double)bi / Math.Pow(10, sc);
-					return (pos ? v : -v, C.Num);
+					return (pos ? v : -v, ValueKind.Num);
 				}
 			case 0x28: case 0x2A:
 				{
 					int sc = t == 0x28 ? 0 : r.U8(), n = r.U8();
-					if (n == 0) return (null, C.Date);
+					if (n == 0) return (null, ValueKind.Date);
 					long ticks = 0; int tl = t == 0x28 ? 0 : sc <= 2 ? 3 : sc <= 4 ? 4 : 5;
 					if (tl > 0) ticks = (long)r.Le(tl) * (long)Math.Pow(10, 7 - sc);
 					var dt = new DateTime(1, 1, 1).AddDays(r.Le(3)).AddTicks(ticks);
-					return (D.Canon(dt), C.Date);
+					return (Dates.Canon(dt), ValueKind.Date);
 				}
 			case 0xA7: case 0xAF: case 0xE7: case 0xEF: case 0xA5: case 0xAD:
 				{
@@ -306,23 +306,23 @@ sealed class TdsConn
 		}
 	}
 
-	static (object, C) Decode(byte[] b, int t)
+	static (object, ValueKind) Decode(byte[] b, int t)
 	{
-		if (t is 0xA5 or 0xAD or 0x22) return (b, C.Other);
-		if (b == null) return (null, C.Text);
-		return (t is 0xE7 or 0xEF or 0x63 ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b), C.Text);
+		if (t is 0xA5 or 0xAD or 0x22) return (b, ValueKind.Other);
+		if (b == null) return (null, ValueKind.Text);
+		return (t is 0xE7 or 0xEF or 0x63 ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b), ValueKind.Text);
 	}
 
-	static double Money(R r, int n)
+	static double Money(TdsReader r, int n)
 	{
 		long v = n == 4 ? (int)r.U32() : (long)((ulong)r.U32() << 32 | r.U32());
 		return (double)(v / 10000m);
 	}
 
-	static string Dt(R r, int n)
+	static string Dt(TdsReader r, int n)
 	{
-		DateTime d = n == 4 ? D.Base.AddDays(r.U16()).AddMinutes(r.U16())
-							: D.Base.AddDays((int)r.U32()).AddTicks((long)Math.Round(r.U32() * (double)TimeSpan.TicksPerSecond / 300));
-		return D.Canon(new DateTime(d.Ticks - d.Ticks % TimeSpan.TicksPerMillisecond));
+		DateTime d = n == 4 ? Dates.Base.AddDays(r.U16()).AddMinutes(r.U16())
+							: Dates.Base.AddDays((int)r.U32()).AddTicks((long)Math.Round(r.U32() * (double)TimeSpan.TicksPerSecond / 300));
+		return Dates.Canon(new DateTime(d.Ticks - d.Ticks % TimeSpan.TicksPerMillisecond));
 	}
 }
