@@ -19,9 +19,9 @@ public partial class opt_jx_zygl : System.Web.UI.Page
         msg_panel.Text = "";
         e_msg.Text = "";
         if (false == IsPostBack) {
-            app_order oc = new app_order();
-            cs.SetDropList(pn_lx, oc.types);
-            cs.SetDropList(e_type, oc.types);
+            app_order ao = new app_order();
+            cs.SetDropList(pn_lx, ao.types);
+            cs.SetDropList(e_type, ao.types);
             cs.SetDropList(pn_gldw, "select code, '['+ code +'] '+ name as name from [zy_dw]");
             cs.SetDropList(e_gldw, "select code, '['+ code +'] '+ name as name from [zy_dw]");
             if (pn_gldw.SelectedValue == "" && pn_gldw.Items.Count > 1) pn_gldw.SelectedIndex = 1;

@@ -36,13 +36,13 @@ public partial class opt_xt_yhtj : System.Web.UI.Page {
     protected void upload_Click(object sender, EventArgs e) {
         if (!check) return;
         if (e_file.HasFile) {
-            FileExc Fex = new FileExc();
-            Fex.ChildFolder = "temp";
-            if (Fex.Upload(e_file)) {
-                DataSetFromFile dsff = new DataSetFromFile();
-                DataSet ds = dsff.ReadExcel(Fex.FilePath);
+            FileExc fe = new FileExc();
+            fe.ChildFolder = "temp";
+            if (fe.Upload(e_file)) {
+                DataSetFromFile dsf = new DataSetFromFile();
+                DataSet ds = dsf.ReadExcel(fe.FilePath);
                 try {
-                    Fex.DeleteFile(Fex.FileID);
+                    fe.DeleteFile(fe.FileID);
                 } catch { }
                 if (ds.Tables.Count > 0) {
                     gv2.DataSource = ds.Tables[0];
